@@ -16,6 +16,6 @@ namespace VBECS.Common2.Dto.User
         }
 
         [DataMember]
-        public string NewUserEmail { get; }
+        public string NewUserEmail { get; private set; }
     }
 }

@@ -1,0 +1,9 @@
+namespace VBECS.CQRS.Events
+{
+    /// <summary>
+    /// Marks a domain event.
+    /// </summary>
+    public interface IEvent
+    {
+    }
+}

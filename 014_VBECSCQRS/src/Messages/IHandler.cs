@@ -1,0 +1,7 @@
+namespace VBECS.CQRS.Messages
+{
+    public interface IHandler<in T>
+    {
+        void Handle(T @event);
+    }
+}

@@ -1,0 +1,71 @@
+using System.Data;
+using System.Data.Common;
+using System.Data.SqlClient;
+
+namespace renrelio.vbecs.Common
+{
+    /// <summary>
+    /// Runs a stored procedure through the ADO.NET provider named by ProviderName
+    /// (System.Data.SqlClient in production) on the database of ConnectionString.
+    /// </summary>
+    public static class StoredProcedure
+    {
+        static StoredProcedure()
+        {
+            DbProviderFactories.RegisterFactory("System.Data.SqlClient", SqlClientFactory.Instance);
+            DbProviderFactories.RegisterFactory("MySqlConnector", MySqlConnector.MySqlConnectorFactory.Instance);
+        }
+
+        public static string ProviderName { get; set; } = "System.Data.SqlClient";
+
+        public static string ConnectionString { get; set; }
+
+        public static DataTable GetDataTable(string storedProcedureName, SqlParameter[] parameters)
+        {
+            using (var connection = open())
+            using (var command = create_command(connection, storedProcedureName, parameters))
+            using (var reader = command.ExecuteReader())
+            {
+                var table = new DataTable(storedProcedureName);
+                table.Load(reader);
+                return table;
+            }
+        }
+
+        /// <summary>
+        /// Returns the number of rows the procedure changed.
+        /// </summary>
+        public static int ExecuteNonQuery(string storedProcedureName, SqlParameter[] parameters)
+        {
+            using (var connection = open())
+            using (var command = create_command(connection, storedProcedureName, parameters))
+            {
+                return command.ExecuteNonQuery();
+            }
+        }
+
+        private static DbConnection open()
+        {
+            var connection = DbProviderFactories.GetFactory(ProviderName).CreateConnection();
+            connection.ConnectionString = ConnectionString;
+            connection.Open();
+            return connection;
+        }
+
+        private static DbCommand create_command(DbConnection connection, string storedProcedureName, SqlParameter[] parameters)
+        {
+            var command = connection.CreateCommand();
+            command.CommandText = storedProcedureName;
+            command.CommandType = CommandType.StoredProcedure;
+            foreach (var parameter in parameters)
+            {
+                var p = command.CreateParameter();
+                p.ParameterName = parameter.ParameterName;
+                p.DbType = parameter.DbType;
+                p.Value = parameter.Value ?? System.DBNull.Value;
+                command.Parameters.Add(p);
+            }
+            return command;
+        }
+    }
+}

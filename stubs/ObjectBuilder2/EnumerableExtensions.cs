@@ -1,0 +1,15 @@
+// Stands in for Unity 4's ObjectBuilder2 ForEach extension, which Unity 5 dropped.
+using System;
+using System.Collections.Generic;
+
+namespace Microsoft.Practices.ObjectBuilder2
+{
+    public static class EnumerableExtensions
+    {
+        public static void ForEach<T>(this IEnumerable<T> sequence, Action<T> action)
+        {
+            foreach (var item in sequence)
+                action(item);
+        }
+    }
+}

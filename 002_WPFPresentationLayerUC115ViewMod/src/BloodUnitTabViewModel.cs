@@ -9,7 +9,7 @@ using System.Windows;
 using VBECS.Shared.AppServices;
 using renrelio.vbecs.BOL;
 using renrelio.vbecs.Common;
-using renrelio.vbecs.Common.StrRes;
+using static renrelio.vbecs.Common.StrRes;
 using renrelio.vbecs.GUI;
 using renrelio.vbecs.GUI.WPF;
 using WPF.PresentationLayer.Resources;

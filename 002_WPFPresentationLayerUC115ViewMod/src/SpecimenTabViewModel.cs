@@ -8,7 +8,7 @@ using VBECS.Shared.AppServices;
 using renrelio;
 using renrelio.vbecs.BOL;
 using renrelio.vbecs.Common;
-using renrelio.vbecs.Common.StrRes;
+using static renrelio.vbecs.Common.StrRes;
 using renrelio.vbecs.GUI;
 using renrelio.vbecs.GUI.WPF;
 using Resources = WPF.PresentationLayer.Resources;

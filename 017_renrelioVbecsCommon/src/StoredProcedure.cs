@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Data;
 using System.Data.Common;
 using System.Data.SqlClient;
@@ -42,6 +43,33 @@ namespace renrelio.vbecs.Common
             {
                 return command.ExecuteNonQuery();
             }
+        }
+
+        /// <summary>
+        /// Runs the procedures in one transaction and returns the table of each; an error in any
+        /// of them rolls all of them back.
+        /// </summary>
+        public static DataTable[] GetDataTables(IList<KeyValuePair<string, SqlParameter[]>> calls)
+        {
+            var tables = new DataTable[calls.Count];
+            using (var connection = open())
+            using (var transaction = connection.BeginTransaction())
+            {
+                for (int i = 0; i < calls.Count; i++)
+                {
+                    using (var command = create_command(connection, calls[i].Key, calls[i].Value))
+                    {
+                        command.Transaction = transaction;
+                        using (var reader = command.ExecuteReader())
+                        {
+                            tables[i] = new DataTable(calls[i].Key);
+                            tables[i].Load(reader);
+                        }
+                    }
+                }
+                transaction.Commit();
+            }
+            return tables;
         }
 
         private static DbConnection open()

@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using Microsoft.Practices.Unity;
+using Unity;
 using Prism.Logging;
 using Prism.Modularity;
 namespace VBECS.Module.ConfigureInterfaces

@@ -1,5 +1,8 @@
 using renrelio.vbecs.Common;
 
+// The tests share the rows of one database, so they run one at a time.
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 namespace VBECS.Tests
 {
     /// <summary>

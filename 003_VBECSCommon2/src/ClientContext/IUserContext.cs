@@ -1,3 +1,5 @@
+using VBECS.Common2.Dto.VistALink;
+
 namespace VBECS.Common2.ClientContext
 {
     /// <summary>
@@ -6,6 +8,8 @@ namespace VBECS.Common2.ClientContext
     public interface IUserContext
     {
         IVbecsEnvironment VbecsEnvironment { get; }
+
+        VistaUserDto VistAUser { get; set; }
     }
 
     public interface IVbecsEnvironment

@@ -54,7 +54,7 @@ namespace VBECS.Domain.Handlings
         /// Returns true only if the service ends Running; any exception, including an unknown
         /// service name, yields false.
         /// </summary>
-        private static bool restart_service(string windowsServiceName)
+        internal static bool restart_service(string windowsServiceName)
         {
             using (ServiceController controller = new ServiceController(windowsServiceName))
             {

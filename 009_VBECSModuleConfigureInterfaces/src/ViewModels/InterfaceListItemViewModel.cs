@@ -162,10 +162,10 @@ namespace VBECS.Module.ConfigureInterfaces.ViewModels
             {
                 // Always starts with the kind; a licence state is added only for optional items,
                 // e.g. optional and disabled gives Interface, NotLicensed.
-                var states = new ObservableCollection<InterfaceStateEnum> {IsExternal? InterfaceStateEnum.Interface : InterfaceStateEnum.Services};
+                var states = new ObservableCollection<InterfaceStateEnum> {IsExternal? InterfaceStateEnum.External : InterfaceStateEnum.Internal};
                 if (IsOptional)
                 {
-                    states.Add(IsEnabled? InterfaceStateEnum.Licensed : InterfaceStateEnum.NotLicensed);
+                    states.Add(IsEnabled? InterfaceStateEnum.Enabled : InterfaceStateEnum.Disabled);
                 }
 
                 return states;

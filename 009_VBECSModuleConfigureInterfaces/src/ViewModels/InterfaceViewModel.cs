@@ -183,7 +183,7 @@ namespace VBECS.Module.ConfigureInterfaces.ViewModels
                 if (model.ExternalVistALinkAttributes?.EndPoint != null
                     || model.ExternalHl7Attributes?.EndPoint != null)
                 {
-                    InnerViewModels.Add(new UpdateInterfaceEndPointViewModel(data: model.ExternalVistALinkAttributes?.EndPoint ?? model.ExternalHl7Attributes?.EndPoint,
+                    InnerViewModels.Add(new UpdateInterfaceEndPointViewModel(endPoint: model.ExternalVistALinkAttributes?.EndPoint ?? model.ExternalHl7Attributes?.EndPoint,
                         title: "External Connection",
                         actionName: "Test and Change External Connection",
                         actionCommand: dto =>
@@ -228,7 +228,7 @@ namespace VBECS.Module.ConfigureInterfaces.ViewModels
                 // Broker connection is only available for VistALink interfaces.
                 if (model.ExternalVistALinkAttributes?.BrokerEndPoint != null)
                 {
-                    InnerViewModels.Add(new UpdateInterfaceEndPointViewModel(data: model.ExternalVistALinkAttributes.BrokerEndPoint,
+                    InnerViewModels.Add(new UpdateInterfaceEndPointViewModel(endPoint: model.ExternalVistALinkAttributes.BrokerEndPoint,
                         title: "Broker Connection",
                         actionName: "Test and Change Broker Connection",
                         actionCommand: dto =>
@@ -263,7 +263,7 @@ namespace VBECS.Module.ConfigureInterfaces.ViewModels
                             if (!hasException)
                             {
                                 EventAggregator.GetEvent<AddToastMessageEvent>().Publish(new AddToastMessageEventPayload(
-                                    toastMessage: new SuccessToastMessage(Guid.NewGuid(), "Command", Resources.Messages.InterfaceFacilitySuccessfullyChanged, 5000)));
+                                    toastMessage: new SuccessToastMessage(Guid.NewGuid(), "Command", string.Format(Resources.Messages.InterfaceFacilitySuccessfullyChanged, vm.Data), 5000)));
                             }
                             return !hasException;
                         },
@@ -350,7 +350,7 @@ namespace VBECS.Module.ConfigureInterfaces.ViewModels
 
                 if (model.DataTransmissionControls != null)
                 {
-                    InnerViewModels.Add(new UpdateDataTransmissionControls(data: model.DataTransmissionControls,
+                    InnerViewModels.Add(new UpdateDataTransmissionControls(dataModel: model.DataTransmissionControls,
                         title: "Data Transmission Controls (DTC)",
                         actionName: "Assign new DTC",
                         actionCommand: vm =>
@@ -518,7 +518,7 @@ namespace VBECS.Module.ConfigureInterfaces.ViewModels
             // endpoint.
             if (!success)
             {
-                TestStatus = ConnectivityTestStatus.Failure;
+                TestStatus = ConnectivityTestStatus.Failed;
                 return;
             }
             test_connection();

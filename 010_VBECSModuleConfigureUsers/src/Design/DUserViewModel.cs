@@ -82,7 +82,7 @@ namespace VBECS.Module.ConfigureUsers.Design
 
                 new SelectPrincipalViewModel(mapFields, mapFields[0], "UsersAdGroupName", vm => true, "Mapped Windows User", "Map VistA user to different Windows User"),
 
-                new UpdateInitialsViewModel("DK", "Initials", "Change User's Initials", vm => true),
+                new UpdateInitialsViewModel("DK", "Initials", "Change User's Initials", vm => true, null, null),
             };
         }
 

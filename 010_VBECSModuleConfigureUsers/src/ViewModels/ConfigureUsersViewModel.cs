@@ -8,12 +8,9 @@ namespace VBECS.Module.ConfigureUsers.ViewModels
     using System.Windows;
     using System.Windows.Data;
     using System.Windows.Input;
-    using Commands;
     using Common2.Dto.ClientContext;
-    using Common2.Extensions;
     using Common2.ServiceContract;
     using Common2.Message;
-    using Common2.Providers;
     using ClientDomain.ViewModels;
     using Contract.Events;
     using Contract.Extensions;
@@ -26,8 +23,6 @@ namespace VBECS.Module.ConfigureUsers.ViewModels
     using Prism.Logging;
     using Prism.Mvvm;
     using Prism.Regions;
-    using RequestService;
-    using Microsoft.Practices.ServiceLocation;
     using Common2.Dto.User;
     using Services;
     using Model;

@@ -27,7 +27,7 @@ namespace VBECS.Module.ConfigureUsers.ViewModels
         public DelegateCommand ActionCommand { get; }
 
         public DefineVbecsUserViewModel(IEnumerable<PrincipalDto> userPrincipals, VistaUserDto vistaUser, string usersAdGroupName, 
-            Func<PrincipalDto, string, string, bool> actionCommandExt, string title, string actionName, IEventAggregator eventAggregator, IAppSettingsPresenter appSettingsPresenter = null)
+            Func<PrincipalDto, string, string, bool> actionCommandExt, string title, string actionName, IEventAggregator eventAggregator = null, IAppSettingsPresenter appSettingsPresenter = null)
             : base(appSettingsPresenter)
         {
             _actionCommandExt = actionCommandExt;

@@ -2,7 +2,7 @@ using System;
 using System.Windows;
 using System.Windows.Input;
 using renrelio.vbecs.Control.DialogService;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using VBECS.Common2.ClientContext;
 
 namespace renrelio.vbecs.Control.HelpProviderPack
@@ -12,7 +12,7 @@ namespace renrelio.vbecs.Control.HelpProviderPack
         private static IVbecsEnvironment _vbecsEnvironment;
 
         public static readonly DependencyProperty HelpTopicProperty =
-            DependencyProperty.RegisterAttached( "HelpString", typeof( string ), typeof( HelpProvider ) );
+            DependencyProperty.RegisterAttached( "HelpTopic", typeof( string ), typeof( HelpProvider ) );
 
         /// <summary>Path to admin user guide.</summary>
         public const string AdminUserGuideName = @"\VistA Blood Establishment Computer Software (VBECS) 2.3.0 Admin User Guide.pdf";
@@ -44,7 +44,7 @@ namespace renrelio.vbecs.Control.HelpProviderPack
             // retried on the next request, and Help does nothing.
             if ( _vbecsEnvironment == null )
             {
-                _vbecsEnvironment = Microsoft.Practices.ServiceLocation.ServiceLocator.Current.TryResolve<IUserContext>()?.VbecsEnvironment;
+                _vbecsEnvironment = ServiceLocator.Current.TryResolve<IUserContext>()?.VbecsEnvironment;
             }
             if ( _vbecsEnvironment != null )
             {

@@ -1,0 +1,7 @@
+namespace VBECS.Domain.Entities
+{
+    public interface IEntity<TKey>
+    {
+        TKey Id { get; }
+    }
+}

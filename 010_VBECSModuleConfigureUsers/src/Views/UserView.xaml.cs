@@ -1,0 +1,14 @@
+using System.Windows.Controls;
+using VBECS.Module.ConfigureUsers.ViewModels;
+
+namespace VBECS.Module.ConfigureUsers.Views
+{
+    public partial class UserView : UserControl
+    {
+        public UserView(UserViewModel viewModel)
+        {
+            InitializeComponent();
+            DataContext = viewModel;
+        }
+    }
+}

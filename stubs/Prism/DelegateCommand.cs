@@ -17,13 +17,12 @@ namespace Prism.Commands
             _canExecuteMethod = canExecuteMethod ?? throw new ArgumentNullException(nameof(canExecuteMethod));
         }
 
-        public event EventHandler CanExecuteChanged;
+        // Nothing raises it: no caller asks for a re-query.
+        public event EventHandler CanExecuteChanged { add { } remove { } }
 
         public void Execute() => _executeMethod();
 
         public bool CanExecute() => _canExecuteMethod();
-
-        public void RaiseCanExecuteChanged() => CanExecuteChanged?.Invoke(this, EventArgs.Empty);
 
         void ICommand.Execute(object parameter) => Execute();
 

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Threading.Tasks;
 using Prism.Commands;
 using VBECS.Contract.Interfaces;
 
@@ -57,16 +56,14 @@ namespace VBECS.ClientDomain.ViewModels
         {
             if (IsBlocked) return;
 
-            IsBusy = true;
             var field = SelectedField;
-            Task.Run(() =>
+            run_action(() => _actionCommandExt?.Invoke(field) == true, success =>
             {
-                if (_actionCommandExt?.Invoke(field) == true)
+                if (success)
                 {
                     _saved = field;
                     IsDirty = !EqualityComparer<T>.Default.Equals(SelectedField, _saved);
                 }
-                IsBusy = false;
             });
         }
     }

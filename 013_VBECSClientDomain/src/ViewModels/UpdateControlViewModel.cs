@@ -1,3 +1,5 @@
+using System;
+using System.Threading.Tasks;
 using Prism.Mvvm;
 using VBECS.ClientDomain.Interfaces;
 using VBECS.Contract.Interfaces;
@@ -35,5 +37,16 @@ namespace VBECS.ClientDomain.ViewModels
 
         /// <summary>A running action blocks a new one unless the settings turn blocking off.</summary>
         protected bool IsBlocked => IsBusy && (_appSettingsPresenter?.IsBlockingCommands ?? true);
+
+        /// <summary>Runs the caller's action off the UI thread while busy, then hands on whether it succeeded.</summary>
+        protected void run_action(Func<bool> action, Action<bool> executed)
+        {
+            IsBusy = true;
+            Task.Run(() =>
+            {
+                executed(action());
+                IsBusy = false;
+            });
+        }
     }
 }

@@ -1,7 +1,6 @@
 using System;
 using System.Net;
 using System.Net.Sockets;
-using System.Threading.Tasks;
 using FluentValidation;
 using Prism.Commands;
 using VBECS.Common2.Dto.VbecsEndPoint;
@@ -86,18 +85,15 @@ namespace VBECS.ClientDomain.ViewModels
         {
             if (IsBlocked || HasErrors) return;
 
-            IsBusy = true;
             var model = EndPointModel;
-            Task.Run(() =>
+            run_action(() => _actionCommand(model), success =>
             {
-                var success = _actionCommand(model);
                 if (success)
                 {
                     _saved = model;
                     IsDirty = is_dirty();
                 }
                 on_action_command_executed(success);
-                IsBusy = false;
             });
         }
 

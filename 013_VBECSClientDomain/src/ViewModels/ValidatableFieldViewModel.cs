@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Threading.Tasks;
 using FluentValidation;
 using Prism.Commands;
 using VBECS.Contract.Interfaces;
@@ -74,16 +73,14 @@ namespace VBECS.ClientDomain.ViewModels
             if (IsBlocked || HasErrors) return;
             if (_confirmChange != null && !_confirmChange(this)) return;
 
-            IsBusy = true;
             var data = Data;
-            Task.Run(() =>
+            run_action(() => _actionCommand?.Invoke(this) == true, success =>
             {
-                if (_actionCommand?.Invoke(this) == true)
+                if (success)
                 {
                     _savedData = data;
                     IsDirty = !EqualityComparer<T>.Default.Equals(Data, _savedData);
                 }
-                IsBusy = false;
             });
         }
     }

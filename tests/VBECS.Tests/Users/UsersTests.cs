@@ -5,7 +5,6 @@ using System.Linq;
 using System.Threading;
 using System.Windows.Input;
 using Prism.Events;
-using VBECS.Common2.ClientContext;
 using VBECS.Common2.Dto.ClientContext;
 using VBECS.Common2.Dto.User;
 using VBECS.Common2.Dto.VistALink;
@@ -33,14 +32,6 @@ namespace VBECS.Tests.Users
         private readonly List<PrincipalDto> _windowsUsers;
         private readonly VistALinkSession _session;
 
-        private class UserContext : IUserContext, IVbecsEnvironment
-        {
-            public IVbecsEnvironment VbecsEnvironment => this;
-            public VistaUserDto VistAUser { get; set; }
-            public string AdminUserGuideUrl => null;
-            public string UsersAdGroupName { get; set; } = "VBECS Users";
-        }
-
         public UsersTests()
         {
             Db.Configure();
@@ -49,7 +40,7 @@ namespace VBECS.Tests.Users
             _session = new VistALinkSession(new VistAServer(Path.Combine(AppContext.BaseDirectory, "vista.xml")));
             new VistAAuthenticationService(_session).SignOn("KELLER1", "DANA1VERIFY");
             _vistaUsers = new VistALinkService(_session).GetUsers().ToList();
-            _windowsUsers = new UsersPrincipalsService(new UserContext(), new EventAggregator()).GetWindowsUsersAsync().Result.Result.ToList();
+            _windowsUsers = new UsersPrincipalsService(new VBECS.AdminShell.UserContext(new VBECS.AdminShell.ShellSettings { UsersAdGroupName = "VBECS Users" }), new EventAggregator()).GetWindowsUsersAsync().Result.Result.ToList();
         }
 
         private List<UserAdministrationDto> list() => _users.Execute(s => s.GetUsersForAdministration(_vistaUsers, _windowsUsers)).Result.ToList();

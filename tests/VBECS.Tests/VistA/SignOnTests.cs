@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Prism.Events;
-using Prism.Logging;
 using VBECS.Common2.ClientContext;
 using VBECS.Common2.Dto.VistALink;
 using VBECS.Common2.ServiceContract;
@@ -21,17 +20,6 @@ namespace VBECS.Tests.VistA
 {
     public class SignOnTests
     {
-        private class UserContext : IUserContext
-        {
-            public IVbecsEnvironment VbecsEnvironment => null;
-            public VistaUserDto VistAUser { get; set; }
-        }
-
-        private class Logger : ILoggerFacade
-        {
-            public void Log(string message, Category category, Priority priority) { }
-        }
-
         // As the Mock and AVOnly services do, replaces the WPF dialogs: the user's entries, then Cancel (null).
         private class SignOnService : VistALinkAuthenticationService
         {
@@ -39,7 +27,7 @@ namespace VBECS.Tests.VistA
             public readonly Queue<ChangeAccessVerifyViewModel> ChangeVerify = new Queue<ChangeAccessVerifyViewModel>();
 
             public SignOnService(IServiceAdapter<IVistAAuthenticationService> auth, IUserContext user, IEventAggregator events, IServiceAdapter<IInterfacesService> interfaces)
-                : base(auth, user, null, new Logger(), events, interfaces) { }
+                : base(auth, user, null, new VBECS.AdminShell.TraceLogger(), events, interfaces) { }
 
             protected override AccessVerifyViewModel get_access_verify(VistAServerInfoDto vistAServerInfo) =>
                 AccessVerify.Count > 0 ? AccessVerify.Dequeue() : null;
@@ -47,7 +35,7 @@ namespace VBECS.Tests.VistA
             protected override ChangeAccessVerifyViewModel get_change_verify() => ChangeVerify.Count > 0 ? ChangeVerify.Dequeue() : null;
         }
 
-        private readonly UserContext _user = new UserContext();
+        private readonly VBECS.AdminShell.UserContext _user = new VBECS.AdminShell.UserContext(new VBECS.AdminShell.ShellSettings());
         private readonly List<IToastMessage> _toasts = new List<IToastMessage>();
         private readonly SignOnService _service;
 

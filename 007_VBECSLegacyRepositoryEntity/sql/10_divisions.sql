@@ -1,5 +1,3 @@
-USE dbo;
-
 -- VBECS divisions (RecordStatusCode 'A' active, 'I' inactive).
 CREATE TABLE VamcDivision (
   DivisionGuid CHAR(36) NOT NULL PRIMARY KEY,
@@ -54,10 +52,10 @@ END //
 DELIMITER ;
 
 INSERT INTO VamcDivision VALUES
-  ('5a3c1b0e-6f1d-4a8e-9c43-0d1e2f300589', '589', 'VA Heartland West', 'A', 15, 'f0a1c2d3-0000-4000-8000-00000000f589', 1, 'BloodBankReports', 3, 2, 'C', 1, 1, NULL, UNHEX(REPLACE(UUID(),'-',''))),
-  ('5a3c1b0e-6f1d-4a8e-9c43-0d1e2f3589a5', '589A5', 'Columbia MO', 'A', 10, 'f0a1c2d3-0000-4000-8000-00000000f589', NULL, NULL, 4, 3, 'C', 0, 0, NULL, UNHEX(REPLACE(UUID(),'-',''))),
-  ('5a3c1b0e-6f1d-4a8e-9c43-0d1e2f3589a7', '589A7', 'Wichita KS', 'I', 5, 'f0a1c2d3-0000-4000-8000-00000000f589', NULL, NULL, NULL, 1, 'C', 1, 0, NULL, UNHEX(REPLACE(UUID(),'-',''))),
-  ('5a3c1b0e-6f1d-4a8e-9c43-0d1e2f300500', '500', 'Albany NY', 'A', 15, 'f0a1c2d3-0000-4000-8000-00000000f500', 2, 'AlbanyLab', 1, 2, 'E', 1, 1, NULL, UNHEX(REPLACE(UUID(),'-','')));
+  ('5a3c1b0e-6f1d-4a8e-9c43-0d1e2f300589', '589', 'LAKEVIEW', 'A', 15, 'f0a1c2d3-0000-4000-8000-00000000f589', 1, 'BloodBankReports', 3, 2, 'C', 1, 1, NULL, UNHEX(REPLACE(UUID(),'-',''))),
+  ('5a3c1b0e-6f1d-4a8e-9c43-0d1e2f3589a5', '589A5', 'MAPLE GROVE', 'A', 10, 'f0a1c2d3-0000-4000-8000-00000000f589', NULL, NULL, 4, 3, 'C', 0, 0, NULL, UNHEX(REPLACE(UUID(),'-',''))),
+  ('5a3c1b0e-6f1d-4a8e-9c43-0d1e2f3589a7', '589A7', 'CEDAR FALLS', 'I', 5, 'f0a1c2d3-0000-4000-8000-00000000f589', NULL, NULL, NULL, 1, 'C', 1, 0, NULL, UNHEX(REPLACE(UUID(),'-',''))),
+  ('5a3c1b0e-6f1d-4a8e-9c43-0d1e2f300500', '500', 'EASTBROOK', 'A', 15, 'f0a1c2d3-0000-4000-8000-00000000f500', 2, 'EastbrookLab', 1, 2, 'E', 1, 1, NULL, UNHEX(REPLACE(UUID(),'-','')));
 
 INSERT INTO AssociatedInstitution VALUES
   ('7b2e0c1d-0000-4000-8000-000000000001', '589GB', '589', 'A', UNHEX(REPLACE(UUID(),'-',''))),

@@ -1,5 +1,3 @@
-USE dbo;
-
 -- National facilities a VBECS division belongs to (VamcDivision.FacilityGuid).
 CREATE TABLE Facility (
   FacilityGuid CHAR(36) NOT NULL PRIMARY KEY,
@@ -60,8 +58,8 @@ END //
 DELIMITER ;
 
 INSERT INTO Facility VALUES
-  ('f0a1c2d3-0000-4000-8000-00000000f589', 'VA Heartland West Blood Bank', '1234567', '12345', '4801 Linwood Blvd', 'Kansas City', 'MO', '64128', '816-861-4700', '816-861-4701', 1, 1, 'A'),
-  ('f0a1c2d3-0000-4000-8000-00000000f500', 'Albany Stratton Blood Bank', '7654321', '54321', '113 Holland Ave', 'Albany', 'NY', '12208', '518-626-5000', NULL, 0, 1, 'A'),
-  ('f0a1c2d3-0000-4000-8000-00000000f501', 'Regional Donor Center', '1122334', NULL, '200 Main St', 'Topeka', 'KS', '66603', NULL, NULL, 1, 0, 'A');
+  ('f0a1c2d3-0000-4000-8000-00000000f589', 'LAKEVIEW BLOOD BANK', '1234567', '12345', '100 Lakeview Rd', 'Lakeview', 'MO', '00001', '555-010-0100', '555-010-0101', 1, 1, 'A'),
+  ('f0a1c2d3-0000-4000-8000-00000000f500', 'EASTBROOK BLOOD BANK', '7654321', '54321', '12 Eastbrook Ave', 'Eastbrook', 'NY', '00002', '555-010-0200', NULL, 0, 1, 'A'),
+  ('f0a1c2d3-0000-4000-8000-00000000f501', 'PINE HOLLOW DONOR CENTER', '1122334', NULL, '200 Main St', 'Pine Hollow', 'KS', '00003', NULL, NULL, 1, 0, 'A');
 
 INSERT INTO TimeZone VALUES ('E', 'Eastern'), ('C', 'Central'), ('M', 'Mountain'), ('P', 'Pacific'), ('A', 'Alaska'), ('H', 'Hawaii');

@@ -1,5 +1,3 @@
-USE dbo;
-
 -- External interfaces. Protocol 'VistALink' (end point + broker end point) or 'HL7' (end point,
 -- FacilityId; no facility = one-way). Address types: 0 IPV4, 1 IPV6, 2 HostName.
 CREATE TABLE VbecsInterface (

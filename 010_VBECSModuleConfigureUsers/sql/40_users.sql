@@ -1,5 +1,3 @@
-USE dbo;
-
 -- VBECS users. RecordStatusCode 'A' = defined (active); 'X' = undefined, kept so its Guid can be reused.
 CREATE TABLE VbecsUser (
   VbecsUserGuid CHAR(36) NOT NULL PRIMARY KEY,

@@ -7,7 +7,8 @@ namespace renrelio.vbecs.Common
 {
     /// <summary>
     /// Runs a stored procedure through the ADO.NET provider named by ProviderName
-    /// (System.Data.SqlClient in production) on the database of ConnectionString.
+    /// (System.Data.SqlClient in production) on the database of ConnectionString. Another provider
+    /// gets the name without SQL Server's schema prefix "dbo.", so the call runs in that database.
     /// </summary>
     public static class StoredProcedure
     {
@@ -83,7 +84,7 @@ namespace renrelio.vbecs.Common
         private static DbCommand create_command(DbConnection connection, string storedProcedureName, SqlParameter[] parameters)
         {
             var command = connection.CreateCommand();
-            command.CommandText = storedProcedureName;
+            command.CommandText = ProviderName != "System.Data.SqlClient" && storedProcedureName.StartsWith("dbo.") ? storedProcedureName.Substring(4) : storedProcedureName;
             command.CommandType = CommandType.StoredProcedure;
             foreach (var parameter in parameters)
             {

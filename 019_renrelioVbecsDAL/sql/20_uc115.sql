@@ -1,5 +1,3 @@
-USE dbo;
-
 -- Automated testing review (UC115): patients, specimens, ordered tests, blood units and the
 -- pending results that instruments report for review.
 CREATE TABLE Patient (

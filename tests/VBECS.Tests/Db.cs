@@ -1,4 +1,5 @@
 using renrelio.vbecs.Common;
+using VBECS.AdminShell;
 
 // The tests share the rows of one database, so they run one at a time.
 [assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
@@ -6,15 +7,18 @@ using renrelio.vbecs.Common;
 namespace VBECS.Tests
 {
     /// <summary>
-    /// Points the stored procedures at the local MariaDB database that db/setup.sh loads.
+    /// Points the stored procedures at the database that the administration client's settings file names
+    /// (loaded by db/setup.sh).
     /// </summary>
     public static class Db
     {
+        public static ShellSettings Settings => ShellSettings.Load("VBECS.AdminShell.settings.json");
+
         public static void Configure()
         {
-            StoredProcedure.ProviderName = "MySqlConnector";
-            StoredProcedure.ConnectionString = System.Environment.GetEnvironmentVariable("VBECS_TEST_DB")
-                ?? "Server=localhost;Database=dbo;User ID=vbecs;Password=vbecs;GuidFormat=Char36";
+            var settings = Settings;
+            StoredProcedure.ProviderName = settings.DbProvider;
+            StoredProcedure.ConnectionString = settings.DbConnectionString;
         }
     }
 }

@@ -68,7 +68,7 @@ namespace VBECS.Tests.Divisions
         {
             var vm = Open(Division500);
 
-            Assert.Equal("Albany NY (500)", vm.Name);
+            Assert.Equal("EASTBROOK (500)", vm.Name);
             Assert.True(vm.InnerViewModels.OfType<UpdateSwitchFieldViewModel>().Single().Data);
             Assert.Equal(Facility500, vm.InnerViewModels.OfType<SelectFacilityViewModel>().Single().SelectedField.Data.Id);
             var timeZone = vm.InnerViewModels.OfType<UpdateTimeZoneViewModel>().Single();
@@ -146,7 +146,7 @@ namespace VBECS.Tests.Divisions
         [Fact]
         public void MapDivisions_MapsChosenCodes()
         {
-            var vistA = new List<VistaDivisionDto> { new VistaDivisionDto("589GD", "Topeka CBOC") };
+            var vistA = new List<VistaDivisionDto> { new VistaDivisionDto("589GD", "PINE HOLLOW") };
             try
             {
                 Assert.False(_service.Execute(s => s.Handle(new MapDivisionsCommand(Division500, null, new[] { "589GD" }))).Response.HasException);

@@ -41,7 +41,7 @@ namespace VBECS.Tests.Server
         {
             var d = Repository().Single(Division589);
 
-            Assert.Equal(("589", "VA Heartland West", 15, "BloodBankReports", 'C'), (d.DivisionCode, d.DivisionName, d.LockInactivityTimeout, d.ReportPrinter, d.TimeZoneId));
+            Assert.Equal(("589", "LAKEVIEW", 15, "BloodBankReports", 'C'), (d.DivisionCode, d.DivisionName, d.LockInactivityTimeout, d.ReportPrinter, d.TimeZoneId));
             Assert.Equal(Guid.Parse("f0a1c2d3-0000-4000-8000-00000000f589"), d.NationalFacilityId);
             Assert.True(d.IsFullService && d.LabelPrinterUseIndicator);
             Assert.Equal((1, 3, Guid.Empty), (d.LabelPrinterEndPointId, d.AccessionAreaId, d.LocalSupplierId));

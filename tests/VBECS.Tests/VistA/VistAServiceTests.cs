@@ -31,7 +31,7 @@ namespace VBECS.Tests.VistA
 
             Assert.Equal("110", signOn.Result.User.Duz);
             Assert.Equal(new[] { "589", "589A5" }, users.Single(u => u.Duz == "110").DivisionCodes);
-            Assert.Equal("Columbia MO", divisions.Single(d => d.DivisionCode == "589A5").DivisionName);
+            Assert.Equal("MAPLE GROVE", divisions.Single(d => d.DivisionCode == "589A5").DivisionName);
         }
 
         [Fact]

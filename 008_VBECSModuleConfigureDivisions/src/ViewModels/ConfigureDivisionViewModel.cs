@@ -62,7 +62,7 @@ namespace VBECS.Module.ConfigureDivisions.ViewModels
 
         /// <summary>
         /// Loads the division with the facilities, time zones and VBECS divisions it can take, then
-        /// rebuilds the fields on the calling (UI) thread.
+        /// rebuilds the fields on the calling (UI) thread; a failed load leaves the page empty.
         /// </summary>
         public override void OnNavigatedTo(NavigationContext navigationContext)
         {
@@ -74,7 +74,7 @@ namespace VBECS.Module.ConfigureDivisions.ViewModels
                 .ContinueWith(t =>
                 {
                     if (t.Result.Response.HasException)
-                        IsRefreshing = false;
+                        ui.Send(_ => { Name = null; InnerViewModels = new ObservableCollection<IUpdateControlViewModel>(); IsRefreshing = false; }, null);
                     else
                         ui.Send(_ => refresh_view_models(t.Result.Result), null);
                 });

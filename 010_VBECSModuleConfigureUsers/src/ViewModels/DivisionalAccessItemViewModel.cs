@@ -36,7 +36,7 @@ namespace VBECS.Module.ConfigureUsers.ViewModels
             _selectedRoleModel = selectedRole;
             _regionManager = regionManager;
             _eventAggregator = eventAggregator;
-            NavigateToDivisionCommand = new DelegateCommand(on_division_navigate_command);
+            NavigateToDivisionCommand = new DelegateCommand(on_division_navigate_command, () => Division.VbecsId != null);
         }
 
         private void on_division_navigate_command()

@@ -1,23 +1,19 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using MySqlConnector;
-using Prism.Events;
 using Prism.Regions;
 using renrelio.vbecs.Common;
+using Unity;
+using VBECS.AdminShell;
 using VBECS.ClientDomain.ViewModels;
 using VBECS.Common2.Dto.Divisions;
 using VBECS.Common2.Dto.VistALink;
 using VBECS.Common2.ServiceContract;
 using VBECS.Contract.Interfaces;
-using VBECS.Domain.AppServices;
-using VBECS.LegacyRepository;
-using VBECS.Module.ConfigureDivisions.Presenters;
 using VBECS.Module.ConfigureDivisions.ViewModels;
-using VBECS.VistALinkRepository.Session;
-using VistA;
 using Xunit;
 
 namespace VBECS.Tests.Divisions
@@ -30,21 +26,23 @@ namespace VBECS.Tests.Divisions
         private static readonly Guid Facility500 = Guid.Parse("f0a1c2d3-0000-4000-8000-00000000f500");
         private static readonly Guid Facility501 = Guid.Parse("f0a1c2d3-0000-4000-8000-00000000f501");
 
-        private readonly ServiceAdapter<IDivisionsService> _service;
+        private readonly IUnityContainer _container = Composition.Compose(Db.Settings);
+        private readonly IServiceAdapter<IDivisionsService> _service;
 
         public DivisionsTests()
         {
-            Db.Configure();
-            _service = new ServiceAdapter<IDivisionsService>(new DivisionsService(new DivisionRepository()));
+            _service = _container.Resolve<IServiceAdapter<IDivisionsService>>();
+            _container.Resolve<IServiceAdapter<IVistAAuthenticationService>>().Execute(s => s.SignOn("KELLER1", "DANA1VERIFY"));
         }
 
-        private ConfigureDivisionViewModel Open(Guid id)
+        private static ConfigureDivisionViewModel Open(ConfigureDivisionViewModel vm, Guid id)
         {
-            var vm = new ConfigureDivisionViewModel(null, _service, null, new EventAggregator(), null, null);
             vm.OnNavigatedTo(new NavigationContext(null, new Uri("ConfigureDivisionView", UriKind.Relative), new NavigationParameters { { "id", id } }));
             Assert.True(SpinWait.SpinUntil(() => !vm.IsRefreshing, 10000));
             return vm;
         }
+
+        private ConfigureDivisionViewModel Open(Guid id) => Open(_container.Resolve<ConfigureDivisionViewModel>(), id);
 
         private static void Run(UpdateControlViewModel field, Action action)
         {
@@ -64,7 +62,7 @@ namespace VBECS.Tests.Divisions
         }
 
         [Fact]
-        public void Open_FillsFieldsFromDivision()
+        public void Open_FillsFieldsFromDivision_AndAFailedOpenLeavesThePageEmpty()
         {
             var vm = Open(Division500);
 
@@ -74,6 +72,10 @@ namespace VBECS.Tests.Divisions
             var timeZone = vm.InnerViewModels.OfType<UpdateTimeZoneViewModel>().Single();
             Assert.Equal(('E', true), (timeZone.SelectedField.Id, timeZone.UsStandardDST));
             Assert.Equal(new[] { "589", "589A5", "589A7" }, vm.InnerViewModels.OfType<SelectParentDivisionViewModel>().Single().Fields.Select(f => f.Data.DivisionCode));
+
+            Open(vm, Guid.NewGuid());
+            Assert.Null(vm.Name);
+            Assert.Empty(vm.InnerViewModels);
         }
 
         [Fact]
@@ -99,12 +101,24 @@ namespace VBECS.Tests.Divisions
         }
 
         [Fact]
-        public void StaleVersion_Rejected()
+        public void ChangeMadeElsewhere_RefusesThePagesSave_AndTheFieldKeepsItsEditUntilReset()
         {
-            var response = _service.Execute(s => s.Handle(new ChangeDivisionFacilityCommand(Division500, new byte[16], Facility501))).Response;
+            var vm = Open(Division500);
+            var timeZone = vm.InnerViewModels.OfType<UpdateTimeZoneViewModel>().Single();
+            try
+            {
+                _service.Execute(s => s.Handle(new ChangeDivisionFacilityCommand(Division500, null, Facility501)));
+                Run(timeZone, () => { timeZone.SelectedField = timeZone.Fields.Single(z => z.Id == 'P'); timeZone.ActionCommand.Execute(); });
 
-            Assert.True(response.HasException);
-            Assert.Equal(Facility500, Saved(Division500).NationalFacilityId);
+                Assert.True(timeZone.IsDirty);
+                Assert.Equal('E', Saved(Division500).TimeZoneId);
+                timeZone.Reset();
+                Assert.Equal(('E', false), (timeZone.SelectedField.Id, timeZone.IsDirty));
+            }
+            finally
+            {
+                _service.Execute(s => s.Handle(new ChangeDivisionFacilityCommand(Division500, null, Facility500)));
+            }
         }
 
         [Fact]
@@ -143,14 +157,23 @@ namespace VBECS.Tests.Divisions
             }
         }
 
+        // The dialog loads its model on the thread pool and hands it to reload on the UI dispatcher, which does not
+        // run here: the same two service calls give reload its model, and reload is called directly.
         [Fact]
-        public void MapDivisions_MapsChosenCodes()
+        public void MapNewDivisions_OffersUnmappedDivisionsNotActiveInVbecs_AndMapsChosenCodes()
         {
-            var vistA = new List<VistaDivisionDto> { new VistaDivisionDto("589GD", "PINE HOLLOW") };
+            var vistALink = _container.Resolve<IServiceAdapter<IVistALinkService>>();
+            var dialog = new MapNewDivisionsViewModel(_service, vistALink);
+            var model = _service.Execute(s => s.GetDivisionsForAdmin(vistALink.Execute(v => v.GetDivisions()).Result.ToList())).Result.ToList();
+            typeof(MapNewDivisionsViewModel).GetField("_divisionsModel", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(dialog, model);
+            typeof(MapNewDivisionsViewModel).GetMethod("reload", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(dialog, null);
+
+            Assert.Equal(new[] { "589A7", "589GD" }, dialog.Divisions.Select(d => d.DivisionCode));
             try
             {
                 Assert.False(_service.Execute(s => s.Handle(new MapDivisionsCommand(Division500, null, new[] { "589GD" }))).Response.HasException);
 
+                var vistA = new List<VistaDivisionDto> { new VistaDivisionDto("589GD", "PINE HOLLOW") };
                 Assert.Equal(Division500, _service.Execute(s => s.GetDivisionsForAdmin(vistA)).Result.First().DivisionAtributes.MappedTo);
             }
             finally
@@ -160,26 +183,9 @@ namespace VBECS.Tests.Divisions
         }
 
         [Fact]
-        public void GetDivisionsForAdmin_UnmappedFilterKeepsUnknownAndInactive()
-        {
-            var vistA = new[] { "589", "589A7", "589GB", "589GD", "999" }.Select(c => new VistaDivisionDto(c, c)).ToList();
-
-            var divisions = _service.Execute(s => s.GetDivisionsForAdmin(vistA)).Result.ToList();
-
-            // MapNewDivisionsViewModel.reload's query
-            var query = divisions.Where(x => !(x.DivisionAtributes?.MappedTo).HasValue && (x.DivisionAtributes == null || !x.DivisionAtributes.VbecsDivisionFields.IsActive));
-            Assert.Equal(new[] { "589A7", "589GD", "999" }, query.Select(x => x.DivisionCode));
-            Assert.Equal(new[] { "589", "589A7", "589GB", "589GD", "999", "500", "589A5" }, divisions.Select(x => x.DivisionCode));
-        }
-
-        [Fact]
         public void Presenter_EveryDivisionOnceWithState()
         {
-            var session = new VistALinkSession(new VistAServer(Path.Combine(AppContext.BaseDirectory, "vista.xml")));
-            session.SignOn("KELLER1", "DANA1VERIFY");
-            var presenter = new DivisionsPresenter(_service, new ServiceAdapter<IVistALinkService>(new VistALinkService(session)));
-
-            var divisions = presenter.GetDivisionsAsync().Result.ToList();
+            var divisions = _container.Resolve<IDivisionsPresenter>().GetDivisionsAsync().Result.ToList();
 
             Assert.Equal(7, divisions.Select(d => d.DivisionCode).Distinct().Count());
             Assert.Equal(7, divisions.Count);
@@ -187,28 +193,6 @@ namespace VBECS.Tests.Divisions
             Assert.Equal((DivisionStateEnum.Active, Division589A5), states["589A5"]);
             Assert.Equal((DivisionStateEnum.Inactive, Division589A7), states["589A7"]);
             Assert.Equal((DivisionStateEnum.VistAOnly, null), states["589GB"]);
-        }
-
-        [Fact]
-        public void TimeZone_DirtyResetAndAction()
-        {
-            var zones = new List<TimeZoneDto> { new TimeZoneDto('E', "Eastern"), new TimeZoneDto('C', "Central") };
-            var saves = new Queue<bool>(new[] { false, true });
-            var vm = new UpdateTimeZoneViewModel(zones, zones[0], _ => saves.Dequeue(), "Time Zone", "Change Time Zone", false);
-
-            vm.SelectedField = zones[1];
-            vm.UsStandardDST = true;
-            Assert.True(vm.IsDirty);
-            vm.Reset();
-            Assert.Equal((zones[0], false, false), (vm.SelectedField, vm.UsStandardDST, vm.IsDirty));
-
-            vm.SelectedField = zones[1];
-            Run(vm, vm.ActionCommand.Execute);
-            Assert.True(vm.IsDirty);   // failed save keeps the edit unsaved
-            Run(vm, vm.ActionCommand.Execute);
-            Assert.False(vm.IsDirty);
-            vm.Reset();
-            Assert.Equal(zones[1], vm.SelectedField);
         }
     }
 }

@@ -42,6 +42,7 @@ namespace renrelio.vbecs.Common
                 public static StringResourceItem AutomatedTestingPatientAntigenTypingTab() => new StringResourceItem("Automated_Testing_Patient_Antigen_Typing_Tab.htm");
                 public static StringResourceItem AutomatedTestingPatientXMatchTab() => new StringResourceItem("Automated_Testing_Patient_XMatch_Tab.htm");
                 public static StringResourceItem AutomatedTestingPatientSelectPendingOrders() => new StringResourceItem("Automated_Testing_Select_Pending_Orders.htm");
+                public static StringResourceItem AutomatedTestingBloodUnitAboRhTab() => new StringResourceItem("Automated_Testing_Blood_Unit_ABO_Rh_Tab.htm");
             }
         }
 

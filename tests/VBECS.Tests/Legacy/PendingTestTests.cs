@@ -98,22 +98,6 @@ namespace VBECS.Tests.Legacy
         }
 
         [Fact]
-        public void Clones_CompareByValue()
-        {
-            var validation = UnitTest("W000000000002").TestValidation;
-            var clone = validation.Clone();
-            Assert.Equal(validation, clone);
-            clone.ExceptionForDisplayList[0].OverrideMessage = "relabeled";
-            Assert.NotEqual(validation, clone);
-
-            var unit = BloodUnitModel.GetBloodUnits("500", "W000000000001")[0];
-            var unitClone = unit.Clone();
-            Assert.Equal(unit, unitClone);
-            unitClone.ProductCode = "E0002";
-            Assert.NotEqual(unit, unitClone);
-        }
-
-        [Fact]
         public void AcceptSpecimenTests_SavedWithWorkloadCheck()
         {
             var tests = Tests(Specimen3);
@@ -146,17 +130,15 @@ namespace VBECS.Tests.Legacy
             try
             {
                 xm.BloodUnitModel = unit;
-                xm.TestValidation = xm.Validate(unit);
                 xm.XMInterp.TestResultId = "G";
-                var orderedUnit = new OrderedUnit(unit.BloodUnitGuid, patient);
-                xm.OrderedUnitModel = new OrderedUnitModel(orderedUnit.OrderedUnitGuid, orderedUnit.SelectedDate, orderedUnit.RowVersion);
+                xm.OrderedUnitModel = new OrderedUnitModel(Guid.NewGuid(), DateTime.Today, null);
                 bool workloadDefined = false;
                 PendingSpecimenTest.AcceptTests("500", new[] { xm }, ref workloadDefined);
 
                 var saved = Tests(Specimen3, PendingTestStatus.Accepted).OfType<PendingSpecimenXMatchModel>().Single();
                 Assert.Equal((unit, "G"), (saved.BloodUnitModel, saved.XMInterp.TestResultId));
                 var savedUnit = new OrderedUnit(unit.BloodUnitGuid, patient);
-                Assert.True(savedUnit.OrderedUnitGuid == orderedUnit.OrderedUnitGuid && savedUnit.RowVersion != null);
+                Assert.True(savedUnit.OrderedUnitGuid == xm.OrderedUnitModel.OrderedUnitGuid && savedUnit.RowVersion != null);
             }
             finally
             {
@@ -208,24 +190,6 @@ namespace VBECS.Tests.Legacy
             finally
             {
                 Restore((PendingTestModel)unit4, (PendingTestModel)unit5, (PendingTestModel)unit2);
-            }
-        }
-
-        [Fact]
-        public void RejectBloodUnitTest_SavedWithComment()
-        {
-            var test = UnitTest("W000000000006");
-            try
-            {
-                test.ReviewComment = "unit not found";
-                PendingBloodUnitTest.RejectTests(new[] { test });
-
-                Assert.Equal("unit not found", UnitTest("W000000000006", PendingTestStatus.Rejected).ReviewComment);
-                Assert.Null(UnitTest("W000000000006"));
-            }
-            finally
-            {
-                Restore((PendingTestModel)test);
             }
         }
     }

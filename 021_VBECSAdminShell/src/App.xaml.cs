@@ -14,7 +14,7 @@ using VBECS.Module.VistALinkConnect.Service;
 namespace VBECS.AdminShell
 {
     /// <summary>
-    /// The administration client's start: composes the container, signs on to VistA, loads the modules, shows the window.
+    /// The administration client's start: composes the container, shows the window, signs on to VistA, loads the modules.
     /// </summary>
     public partial class App : Application
     {
@@ -24,6 +24,11 @@ namespace VBECS.AdminShell
             var container = Composition.Compose(ShellSettings.Load("VBECS.AdminShell.settings.json"));
             // The toast host posts to the thread that creates it.
             var toasts = (ToastMessagePresenter)container.Resolve<IToastMessagePresenter>();
+            // Shown before signing on, so that a refused sign-on's toast is seen beside the sign-on dialogs.
+            MainWindow = new MainWindow((NavigationBarPresenter)container.Resolve<INavigationBarPresenter>(), toasts,
+                (RegionManager)container.Resolve<IRegionManager>(), container.Resolve<WindowClosingCompositeCommand>());
+            ShutdownMode = ShutdownMode.OnMainWindowClose;
+            MainWindow.Show();
 
             container.Resolve<VistALinkConnectModule>().Initialize();
             var signedOn = await Task.Run(() => container.Resolve<VistALinkAuthenticationService>().SignOn());
@@ -36,11 +41,6 @@ namespace VBECS.AdminShell
             container.Resolve<ConfigureInterfacesModule>().Initialize();
             container.Resolve<ConfigureUsersModule>().Initialize();
             container.Resolve<ConfigureDivisionsModule>().Initialize();
-
-            MainWindow = new MainWindow((NavigationBarPresenter)container.Resolve<INavigationBarPresenter>(), toasts,
-                (RegionManager)container.Resolve<IRegionManager>(), container.Resolve<WindowClosingCompositeCommand>());
-            ShutdownMode = ShutdownMode.OnMainWindowClose;
-            MainWindow.Show();
         }
     }
 }

@@ -5,7 +5,7 @@ using System.Text.Json;
 namespace VBECS.AdminShell
 {
     /// <summary>
-    /// The client's settings file: the database, the VistA stand-in's data file, the environment.
+    /// The client's settings file: the database, the VistA stand-in's data file, the environment; file names are taken from the program's folder.
     /// </summary>
     public class ShellSettings
     {
@@ -19,6 +19,7 @@ namespace VBECS.AdminShell
         {
             var settings = JsonSerializer.Deserialize<ShellSettings>(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, fileName)));
             settings.VistADataFile = Path.Combine(AppContext.BaseDirectory, settings.VistADataFile);
+            settings.AdminUserGuideUrl = Path.Combine(AppContext.BaseDirectory, settings.AdminUserGuideUrl);
             return settings;
         }
     }

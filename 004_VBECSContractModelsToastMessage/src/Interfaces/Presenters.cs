@@ -25,8 +25,13 @@ namespace VBECS.Contract.Interfaces
     {
     }
 
+    /// <summary>
+    /// A page that the shell reloads on F5, when CanRefresh allows.
+    /// </summary>
     public interface IRefresh
     {
         bool CanRefresh();
+
+        void Refresh();
     }
 }

@@ -1,5 +1,7 @@
 using System.Linq;
 using Prism.Events;
+using Unity;
+using VBECS.AdminShell;
 using VBECS.ClientDomain;
 using VBECS.ClientDomain.ViewModels;
 using VBECS.Contract.Events;
@@ -14,11 +16,11 @@ namespace VBECS.Tests.Client
         [Fact]
         public void ClosingWindow_RefusedWhileAPanelOfAPageIsBusy()
         {
-            var closing = new WindowClosingCompositeCommand();
-            var events = new EventAggregator();
+            var container = Composition.Compose(Db.Settings);
+            var closing = container.Resolve<WindowClosingCompositeCommand>();
             string toast = null;
-            events.GetEvent<AddToastMessageEvent>().Subscribe(p => toast = p.ToastMessage.Message);
-            var page = new InterfaceViewModel(closing, null, null, events, null, null);
+            container.Resolve<IEventAggregator>().GetEvent<AddToastMessageEvent>().Subscribe(p => toast = p.ToastMessage.Message);
+            var page = container.Resolve<InterfaceViewModel>();
             var facility = new UpdateFacilityViewModel("589", "External Facility", "Assign new facility", null, null, null);
             page.InnerViewModels.Add(facility);
 

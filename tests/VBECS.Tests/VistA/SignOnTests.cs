@@ -1,19 +1,16 @@
-using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using Prism.Events;
+using Prism.Logging;
+using Unity;
+using VBECS.AdminShell;
 using VBECS.Common2.ClientContext;
 using VBECS.Common2.Dto.VistALink;
 using VBECS.Common2.ServiceContract;
 using VBECS.Contract.Events;
 using VBECS.Contract.Models.ToastMessage;
-using VBECS.Domain.AppServices;
-using VBECS.LegacyRepository;
 using VBECS.Module.VistALinkConnect.Service;
 using VBECS.Module.VistALinkConnect.ViewModels;
-using VBECS.VistALinkRepository.Session;
-using VistA;
 using Xunit;
 
 namespace VBECS.Tests.VistA
@@ -26,8 +23,8 @@ namespace VBECS.Tests.VistA
             public readonly Queue<AccessVerifyViewModel> AccessVerify = new Queue<AccessVerifyViewModel>();
             public readonly Queue<ChangeAccessVerifyViewModel> ChangeVerify = new Queue<ChangeAccessVerifyViewModel>();
 
-            public SignOnService(IServiceAdapter<IVistAAuthenticationService> auth, IUserContext user, IEventAggregator events, IServiceAdapter<IInterfacesService> interfaces)
-                : base(auth, user, null, new VBECS.AdminShell.TraceLogger(), events, interfaces) { }
+            public SignOnService(IServiceAdapter<IVistAAuthenticationService> auth, IUserContext user, IUnityContainer container, ILoggerFacade logger,
+                IEventAggregator events, IServiceAdapter<IInterfacesService> interfaces) : base(auth, user, container, logger, events, interfaces) { }
 
             protected override AccessVerifyViewModel get_access_verify(VistAServerInfoDto vistAServerInfo) =>
                 AccessVerify.Count > 0 ? AccessVerify.Dequeue() : null;
@@ -35,18 +32,17 @@ namespace VBECS.Tests.VistA
             protected override ChangeAccessVerifyViewModel get_change_verify() => ChangeVerify.Count > 0 ? ChangeVerify.Dequeue() : null;
         }
 
-        private readonly VBECS.AdminShell.UserContext _user = new VBECS.AdminShell.UserContext(new VBECS.AdminShell.ShellSettings());
+        private readonly IUserContext _user;
         private readonly List<IToastMessage> _toasts = new List<IToastMessage>();
         private readonly SignOnService _service;
 
+        // The program's own service with its dialogs replaced, made by the container as App makes it.
         public SignOnTests()
         {
-            Db.Configure();
-            var session = new VistALinkSession(new VistAServer(Path.Combine(AppContext.BaseDirectory, "vista.xml")));
-            var events = new EventAggregator();
-            events.GetEvent<AddToastMessageEvent>().Subscribe(p => _toasts.Add(p.ToastMessage));
-            _service = new SignOnService(new ServiceAdapter<IVistAAuthenticationService>(new VistAAuthenticationService(session)), _user, events,
-                new ServiceAdapter<IInterfacesService>(new InterfacesService(new InterfaceRepository(), new DomainEvents())));
+            var container = Composition.Compose(Db.Settings);
+            container.Resolve<IEventAggregator>().GetEvent<AddToastMessageEvent>().Subscribe(p => _toasts.Add(p.ToastMessage));
+            _user = container.Resolve<IUserContext>();
+            _service = container.Resolve<SignOnService>();
         }
 
         private static AccessVerifyViewModel codes(string access, string verify) => new AccessVerifyViewModel { Access = access, Verify = verify };

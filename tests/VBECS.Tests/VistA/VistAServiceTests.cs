@@ -1,25 +1,22 @@
-using System;
-using System.IO;
 using System.Linq;
+using Unity;
+using VBECS.AdminShell;
 using VBECS.Common2.Exceptions;
 using VBECS.Common2.ServiceContract;
-using VBECS.Domain.AppServices;
-using VBECS.VistALinkRepository.Session;
-using VistA;
 using Xunit;
 
 namespace VBECS.Tests.VistA
 {
     public class VistAServiceTests
     {
-        private readonly ServiceAdapter<IVistAAuthenticationService> _auth;
-        private readonly ServiceAdapter<IVistALinkService> _vista;
+        private readonly IServiceAdapter<IVistAAuthenticationService> _auth;
+        private readonly IServiceAdapter<IVistALinkService> _vista;
 
         public VistAServiceTests()
         {
-            var session = new VistALinkSession(new VistAServer(Path.Combine(AppContext.BaseDirectory, "vista.xml")));
-            _auth = new ServiceAdapter<IVistAAuthenticationService>(new VistAAuthenticationService(session));
-            _vista = new ServiceAdapter<IVistALinkService>(new VistALinkService(session));
+            var container = Composition.Compose(Db.Settings);
+            _auth = container.Resolve<IServiceAdapter<IVistAAuthenticationService>>();
+            _vista = container.Resolve<IServiceAdapter<IVistALinkService>>();
         }
 
         [Fact]

@@ -73,5 +73,5 @@ INSERT INTO VbecsInterface VALUES
 -- VbecsConfigurationService is hosted in IIS, not installed as a Windows service.
 INSERT INTO VbecsService VALUES
   ('5e7c1ce0-0000-4000-8000-000000000001', 'VistALinkServer', 'VBECS VistALink Server', 'VistALinkServer', 8001, 0, NULL, NULL, NULL),
-  ('5e7c1ce0-0000-4000-8000-000000000002', 'Hl7Server', 'VBECS HL7 Server', 'Hl7Server', 29995, 1, 'alerts.admin@mail.example', 15, 20),
+  ('5e7c1ce0-0000-4000-8000-000000000002', 'Hl7Server', 'VBECS HL7 Server', 'Hl7Server', 29995, 1, 'alerts.admin@vbecs.test', 15, 20),
   ('5e7c1ce0-0000-4000-8000-000000000003', 'VbecsConfigurationService', 'VBECS Configuration Service', 'VbecsConfigurationService', 8011, 0, NULL, NULL, NULL);

@@ -7,7 +7,7 @@ namespace VBECS.Common2.ServiceContract
 {
     /// <summary>
     /// Runs a call on a service and wraps its result in a response envelope; never throws.
-    /// With showError, a failed call or its warnings are reported to the user.
+    /// A refused command (DtoUnassigned) is always reported to the user; with showError, a failed query and warnings too.
     /// </summary>
     public interface IServiceAdapter<TService>
     {

@@ -34,7 +34,9 @@ namespace VBECS.Common2.ServiceContract
                 exception = e;
             }
             var response = new DtoResponse(exception, Notifier.TakeWarnings());
-            if (showError && _report != null && (response.HasException || response.Warnings.Any()))
+            // A refused command always reaches the user; showError governs its warnings and a query's report.
+            bool commandRefused = response.HasException && typeof(TResult) == typeof(DtoUnassigned);
+            if ((showError || commandRefused) && _report != null && (response.HasException || response.Warnings.Any()))
                 _report(response);
             return new DtoResponseEnvelop<TResult>(result, response);
         }

@@ -81,6 +81,7 @@ namespace VBECS.Module.ConfigureInterfaces.ViewModels
         public override void OnNavigatedTo(NavigationContext navigationContext)
         {
             InnerViewModels = new ObservableCollection<IUpdateControlViewModel>();
+            _newEndPoint = null;
             // The "id", "external" and "caption" parameters must be present and typed as Guid,
             // bool and object. A missing key or wrong type throws here, before any loading starts.
             Id = (Guid)navigationContext.Parameters["id"];
@@ -140,6 +141,7 @@ namespace VBECS.Module.ConfigureInterfaces.ViewModels
                              if (!hasException)
                              {
                                  IsEnabled = vm.Data;
+                                 model = saved_model(model);
                                  string act = vm.Data ? "Activated" : "Deactivated";
                                  EventAggregator.GetEvent<AddToastMessageEvent>().Publish(new AddToastMessageEventPayload(
                                      toastMessage: new SuccessToastMessage(Guid.NewGuid(), "Command", string.Format(Resources.Messages.InterfaceActiveStatusChanged, act), 5000)));
@@ -198,6 +200,7 @@ namespace VBECS.Module.ConfigureInterfaces.ViewModels
                                 // Remembered so OnNavigatedFrom can pass the new endpoint back to
                                 // the page that navigated here.
                                 _newEndPoint = dto;
+                                model = saved_model(model);
                                 EventAggregator.GetEvent<AddToastMessageEvent>().Publish(new AddToastMessageEventPayload(
                                     toastMessage: new SuccessToastMessage(Guid.NewGuid(), "Command", Resources.Messages.ExternalConnectionSuccessfullyAssigned, 5000)));
                                 // The prompt is queued with BeginInvoke so the action command can
@@ -206,8 +209,8 @@ namespace VBECS.Module.ConfigureInterfaces.ViewModels
                                 // window.
                                 Application.Current.Dispatcher.BeginInvoke((Action)(() =>
                                 {
-                                    // The closure reads the model captured when this field was
-                                    // built, so an HL7-only interface always returns here.
+                                    // The closure reads the interface's model, so an HL7-only
+                                    // interface always returns here.
                                     if (model.ExternalVistALinkAttributes?.EndPoint == null)
                                     {
                                         return;
@@ -240,6 +243,7 @@ namespace VBECS.Module.ConfigureInterfaces.ViewModels
                             , false).Response.HasException;
                             if (!hasException)
                             {
+                                model = saved_model(model);
                                 EventAggregator.GetEvent<AddToastMessageEvent>().Publish(new AddToastMessageEventPayload(
                                     toastMessage: new SuccessToastMessage(Guid.NewGuid(), "Command", Resources.Messages.BrokerConnectionSuccessfullyAssigned, 5000)));
                             }
@@ -262,6 +266,7 @@ namespace VBECS.Module.ConfigureInterfaces.ViewModels
                             , false).Response.HasException;
                             if (!hasException)
                             {
+                                model = saved_model(model);
                                 EventAggregator.GetEvent<AddToastMessageEvent>().Publish(new AddToastMessageEventPayload(
                                     toastMessage: new SuccessToastMessage(Guid.NewGuid(), "Command", string.Format(Resources.Messages.InterfaceFacilitySuccessfullyChanged, vm.Data), 5000)));
                             }
@@ -383,6 +388,14 @@ namespace VBECS.Module.ConfigureInterfaces.ViewModels
             // Dispatcher.Invoke, faults the continuation, and the OnlyOnFaulted continuation then
             // clears the flag.
             IsRefreshing = false;
+        }
+
+        /// <summary>
+        /// The interface as the last save left it, so the page's next change sends its new version.
+        /// </summary>
+        private InterfaceAdminDto saved_model(InterfaceAdminDto model)
+        {
+            return _interfacesService.Execute(s => s.GetInterfaces(new InterfaceRequestDto(model.Id)), false).Result?.FirstOrDefault() ?? model;
         }
 
         /// <summary>

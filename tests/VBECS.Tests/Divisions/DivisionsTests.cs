@@ -44,12 +44,6 @@ namespace VBECS.Tests.Divisions
 
         private ConfigureDivisionViewModel Open(Guid id) => Open(_container.Resolve<ConfigureDivisionViewModel>(), id);
 
-        private static void Run(UpdateControlViewModel field, Action action)
-        {
-            action();
-            Assert.True(SpinWait.SpinUntil(() => !field.IsBusy, 10000));
-        }
-
         private VbecsDivisionDto Saved(Guid id) => _service.Execute(s => s.GetDivision(id)).Result.DivisionAtributes.VbecsDivisionFields;
 
         private static void Sql(string text, string code)
@@ -86,8 +80,8 @@ namespace VBECS.Tests.Divisions
             var timeZone = vm.InnerViewModels.OfType<UpdateTimeZoneViewModel>().Single();
             try
             {
-                Run(facility, () => { facility.SelectedField = facility.Fields.Single(f => f.Data.Id == Facility501); facility.ActionCommand.Execute(); });
-                Run(timeZone, () => { timeZone.SelectedField = timeZone.Fields.Single(z => z.Id == 'P'); timeZone.UsStandardDST = false; timeZone.ActionCommand.Execute(); });
+                Fields.Save(facility, () => { facility.SelectedField = facility.Fields.Single(f => f.Data.Id == Facility501); facility.ActionCommand.Execute(); });
+                Fields.Save(timeZone, () => { timeZone.SelectedField = timeZone.Fields.Single(z => z.Id == 'P'); timeZone.UsStandardDST = false; timeZone.ActionCommand.Execute(); });
 
                 Assert.False(facility.IsDirty || timeZone.IsDirty);
                 var saved = Saved(Division500);
@@ -108,7 +102,7 @@ namespace VBECS.Tests.Divisions
             try
             {
                 _service.Execute(s => s.Handle(new ChangeDivisionFacilityCommand(Division500, null, Facility501)));
-                Run(timeZone, () => { timeZone.SelectedField = timeZone.Fields.Single(z => z.Id == 'P'); timeZone.ActionCommand.Execute(); });
+                Fields.Save(timeZone, () => { timeZone.SelectedField = timeZone.Fields.Single(z => z.Id == 'P'); timeZone.ActionCommand.Execute(); });
 
                 Assert.True(timeZone.IsDirty);
                 Assert.Equal('E', Saved(Division500).TimeZoneId);
@@ -128,10 +122,10 @@ namespace VBECS.Tests.Divisions
             var active = vm.InnerViewModels.OfType<UpdateSwitchFieldViewModel>().Single();
             try
             {
-                Run(active, () => { active.Data = false; active.ActionCommand.Execute(); });
+                Fields.Save(active, () => { active.Data = false; active.ActionCommand.Execute(); });
                 Assert.False(Saved(Division589A5).IsActive);
 
-                Run(active, () => { active.Data = true; active.ActionCommand.Execute(); });
+                Fields.Save(active, () => { active.Data = true; active.ActionCommand.Execute(); });
                 Assert.True(Saved(Division589A5).IsActive);
             }
             finally
@@ -147,7 +141,7 @@ namespace VBECS.Tests.Divisions
             var parent = vm.InnerViewModels.OfType<SelectParentDivisionViewModel>().Single();
             try
             {
-                Run(parent, () => { parent.SelectedField = parent.Fields.Single(f => f.Data.DivisionCode == "589A5"); parent.ActionCommand.Execute(); });
+                Fields.Save(parent, () => { parent.SelectedField = parent.Fields.Single(f => f.Data.DivisionCode == "589A5"); parent.ActionCommand.Execute(); });
 
                 Assert.Equal(Division589A5, _service.Execute(s => s.GetDivision(Division589A7)).Result.DivisionAtributes.MappedTo);
             }

@@ -11,7 +11,6 @@ using Prism.Regions;
 using renrelio.vbecs.Control.Controls.ConnectivityStatus;
 using Unity;
 using VBECS.AdminShell;
-using VBECS.ClientDomain.Interfaces;
 using VBECS.ClientDomain.ViewModels;
 using VBECS.Common2.Dto.Interfacing;
 using VBECS.Common2.Dto.VbecsEndPoint;
@@ -67,12 +66,6 @@ namespace VBECS.Tests.Interfaces
 
         private static T Field<T>(InterfaceViewModel page) => page.InnerViewModels.OfType<T>().Single();
 
-        private static void Save(IUpdateControlViewModel field, Prism.Commands.DelegateCommand action)
-        {
-            action.Execute();
-            Assert.True(SpinWait.SpinUntil(() => !field.IsBusy, 10000));
-        }
-
         private static int FreePort()
         {
             var listener = new TcpListener(IPAddress.Loopback, 0);
@@ -89,14 +82,14 @@ namespace VBECS.Tests.Interfaces
             try
             {
                 facility.Data = "590";
-                Save(facility, facility.ActionCommand);
+                Fields.Save(facility, facility.ActionCommand.Execute);
                 facility.Data = "591";
-                Save(facility, facility.ActionCommand);
+                Fields.Save(facility, facility.ActionCommand.Execute);
                 Assert.Equal(("591", 2), (Interface(Cprs).ExternalHl7Attributes.Facility, _toasts.OfType<SuccessToastMessage>().Count()));
 
                 Run(s => s.Handle(new ChangeInterfacesExternalFacilityCommand(Cprs, NoCheck, "592")));
                 facility.Data = "593";
-                Save(facility, facility.ActionCommand);
+                Fields.Save(facility, facility.ActionCommand.Execute);
                 Assert.True(facility.IsDirty);
                 Assert.Contains("changed by another user", Assert.IsType<ErrorToastMessage>(_toasts.Last()).Message);
             }
@@ -125,7 +118,7 @@ namespace VBECS.Tests.Interfaces
             var port = Field<UpdateServiceEndPointViewModel>(Open(VistALinkServer, false));
 
             port.PortNumber = 29995;
-            Save(port, port.ActionCommand);
+            Fields.Save(port, port.ActionCommand.Execute);
 
             Assert.Equal((true, ConnectivityTestStatus.Failed), (port.IsDirty, port.TestStatus));
             Assert.Equal("The current service cannot have the same port number as the VBECS HL7 Server", Assert.IsType<ErrorToastMessage>(Assert.Single(_toasts)).Message);
@@ -141,7 +134,7 @@ namespace VBECS.Tests.Interfaces
             try
             {
                 port.PortNumber = free;
-                Save(port, port.ActionCommand);
+                Fields.Save(port, port.ActionCommand.Execute);
                 Assert.Equal(free, Service(VistALinkServer).PortNumber);
                 Assert.IsType<SuccessToastMessage>(Assert.Single(_toasts));
                 Assert.Equal(free, ((VbecsEndPointDto)Leave(page)).PortNumber);
@@ -159,7 +152,7 @@ namespace VBECS.Tests.Interfaces
             try
             {
                 port.PortNumber = free;
-                Save(port, port.ActionCommand);
+                Fields.Save(port, port.ActionCommand.Execute);
                 Assert.Equal(free, Service(ConfigurationService).PortNumber);
                 Assert.Contains("VbecsConfigurationService", Assert.IsType<InformToastMessage>(Assert.Single(_toasts)).Message);
             }
@@ -176,9 +169,9 @@ namespace VBECS.Tests.Interfaces
             try
             {
                 email.Data = "bb.team@vbecs.test";
-                Save(email, email.ActionCommand);
+                Fields.Save(email, email.ActionCommand.Execute);
                 dtc.AckTimeout = 30;
-                Save(dtc, dtc.ActionCommand);
+                Fields.Save(dtc, dtc.ActionCommand.Execute);
                 var saved = Service(Hl7Server);
                 Assert.Equal(("bb.team@vbecs.test", 30), (saved.AlertsEmail, saved.DataTransmissionControls.AckTimeout));
             }
@@ -217,7 +210,7 @@ namespace VBECS.Tests.Interfaces
                 broker.PortNumber = 9300;
                 Assert.Equal(ConnectivityTestStatus.Unknown, broker.TestStatus);
                 broker.Address = "::1";
-                Save(broker, broker.ActionCommand);
+                Fields.Save(broker, broker.ActionCommand.Execute);
                 var saved = Interface(VistALink).ExternalVistALinkAttributes.BrokerEndPoint;
                 Assert.Equal(("::1", 9300, VbecsEndPointAddressTypeEnum.IPV6), (saved.Address, saved.PortNumber, saved.AddressType));
                 Assert.Equal((false, ConnectivityTestStatus.Success), (broker.IsDirty, broker.TestStatus));

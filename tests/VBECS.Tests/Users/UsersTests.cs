@@ -2,12 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
-using System.Threading;
-using Prism.Commands;
 using Prism.Events;
 using Unity;
 using VBECS.AdminShell;
-using VBECS.ClientDomain.Interfaces;
 using VBECS.Common2.Dto.ClientContext;
 using VBECS.Common2.Dto.User;
 using VBECS.Common2.Dto.VistALink;
@@ -74,12 +71,6 @@ namespace VBECS.Tests.Users
             return page;
         }
 
-        private static void save(IUpdateControlViewModel field, DelegateCommand action)
-        {
-            action.Execute();
-            SpinWait.SpinUntil(() => !field.IsBusy, 5000);
-        }
-
         [Fact]
         public void Users_service_lists_vista_users_with_their_vbecs_records_for_the_list_page()
         {
@@ -129,7 +120,7 @@ namespace VBECS.Tests.Users
             define.EmailVm.Data = "m.o@vbecs.test";
             define.InitialsVm.Data = "LN";
             Assert.True(define.IsDirtyAndValid);
-            save(define, define.ActionCommand);
+            Fields.Save(define, define.ActionCommand.Execute);
 
             Assert.Contains("These initials are already taken my another user", _toasts);
             Assert.Null(attributes("742"));
@@ -165,12 +156,12 @@ namespace VBECS.Tests.Users
                 initials.Data = "ABCDEF";
                 Assert.Equal(new[] { "Initials must be 2 to 5 characters long." }, initials.GetErrors("Data").Cast<string>());
                 initials.Data = " DKX ";
-                save(initials, initials.ActionCommand);
+                Fields.Save(initials, initials.ActionCommand.Execute);
                 Assert.False(initials.IsDirty);
                 Assert.Equal("DKX", attributes("110").Initials);
 
                 initials.Data = "LN";
-                save(initials, initials.ActionCommand);
+                Fields.Save(initials, initials.ActionCommand.Execute);
                 Assert.True(initials.IsDirty);
                 Assert.Equal("DKX", attributes("110").Initials);
             }
@@ -209,7 +200,7 @@ namespace VBECS.Tests.Users
             {
                 row.SelectedRole = row.UserRoles.Single(r => r.Id == (int)UserRoleTypeEnum.Tech);
                 Assert.True(access.IsDirty);
-                save(access, access.ActionCommand);
+                Fields.Save(access, access.ActionCommand.Execute);
                 Assert.False(access.IsDirty);
                 Assert.Equal(new[] { UserRoleTypeEnum.Admin, UserRoleTypeEnum.Tech }, roles().Select(r => r.RoleId));
 

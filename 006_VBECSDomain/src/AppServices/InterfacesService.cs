@@ -85,7 +85,7 @@ namespace VBECS.Domain.AppServices
         }
 
         /// <summary>
-        /// ServiceHandlers refuses a port that another service has or a connection uses, and restarts
+        /// ServiceHandlers refuses a port that another service has or a listener or connection uses, and restarts
         /// the Windows service, before the port is saved.
         /// </summary>
         public DtoUnassigned Handle(ChangeServicePortNumberCommand command)

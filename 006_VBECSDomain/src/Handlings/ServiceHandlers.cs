@@ -21,13 +21,13 @@ namespace VBECS.Domain.Handlings
         }
 
         /// <summary>
-        /// Checks only active TCP connections, not bare listeners, so a port that is only listening
-        /// is not reported busy.
+        /// Checks active TCP connections and listeners, so a port that a process only listens on is
+        /// reported busy too.
         /// </summary>
         private bool is_port_busy(int port)
         {
             var props = IPGlobalProperties.GetIPGlobalProperties();
-            var portsUsed = props.GetActiveTcpConnections().Any(x => x.LocalEndPoint.Port == port);
+            var portsUsed = props.GetActiveTcpConnections().Any(x => x.LocalEndPoint.Port == port) || props.GetActiveTcpListeners().Any(x => x.Port == port);
             return portsUsed;
         }
 

@@ -64,13 +64,14 @@ namespace VBECS.Tests.Interfaces
         }
 
         [Fact]
-        public void PortNumber_WithActiveConnection_RefusedNotSaved()
+        public void PortNumber_ListenedOnOrWithActiveConnection_RefusedNotSaved()
         {
             var listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();
             try
             {
                 var port = ((IPEndPoint)listener.LocalEndpoint).Port;
+                Assert.IsType<BusinessException>(_adapter.Execute(s => s.Handle(new ChangeServicePortNumberCommand(VistALinkServer, NoCheck, port))).Response.Exception);
                 using (var client = new TcpClient())
                 {
                     client.Connect(IPAddress.Loopback, port);

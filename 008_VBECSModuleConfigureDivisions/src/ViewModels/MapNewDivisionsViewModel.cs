@@ -32,17 +32,17 @@ namespace VBECS.Module.ConfigureDivisions.ViewModels
             IsBusy = true;
 
             // Loads in two stages: VistALink divisions first, then the division service resolves
-            // them for admin use. IsBusy stays true until reload runs.
+            // them for admin use. IsBusy stays true until reload runs or a call fails.
             _vistALinkService.ExecuteAsync(s => s.GetDivisions())
                 .ContinueWith(t =>
                 {
-                    // A reported exception ends the chain quietly, so IsBusy is left true.
+                    // The adapter has shown a reported exception; the chain ends and IsBusy is cleared.
                     // NotOnFaulted skips the continuation when the task itself faults.
-                    if (t.Result.Response.HasException) return;
+                    if (t.Result.Response.HasException) { IsBusy = false; return; }
                     _divisionsService.ExecuteAsync(s2 => s2.GetDivisionsForAdmin(t.Result.Result.ToList()))
                         .ContinueWith(t2 =>
                         {
-                            if (t2.Result.Response.HasException) return;
+                            if (t2.Result.Response.HasException) { IsBusy = false; return; }
                             _divisionsModel = t2.Result.Result.ToList();
                             // Continuations run on pool threads, so the list is rebuilt on the UI
                             // dispatcher.

@@ -29,8 +29,8 @@ namespace VBECS.Module.ConfigureDivisions.ViewModels
             _model = model;
             _facilities = _model.ToReadOnlyObservableCollection();
 
-            // Index 1 is the second facility, so model needs at least two entries or this throws.
-            _selectedFacilityModel = _facilities[1];
+            // The first facility is preselected.
+            _selectedFacilityModel = _facilities[0];
             SelectedFacility = _selectedFacilityModel;
             IsDirty = false;
             ActionCommand = new DelegateCommand(on_action_command);

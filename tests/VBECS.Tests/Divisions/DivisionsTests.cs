@@ -177,6 +177,16 @@ namespace VBECS.Tests.Divisions
         }
 
         [Fact]
+        public void MapNewDivisions_FailedVistACall_EndsBusy()
+        {
+            var notSignedOn = Composition.Compose(Db.Settings);
+            var dialog = new MapNewDivisionsViewModel(_service, notSignedOn.Resolve<IServiceAdapter<IVistALinkService>>());
+
+            Assert.True(SpinWait.SpinUntil(() => !dialog.IsBusy, 10000));
+            Assert.Null(dialog.Divisions);
+        }
+
+        [Fact]
         public void Presenter_EveryDivisionOnceWithState()
         {
             var divisions = _container.Resolve<IDivisionsPresenter>().GetDivisionsAsync().Result.ToList();

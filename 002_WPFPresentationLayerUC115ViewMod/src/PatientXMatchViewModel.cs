@@ -37,8 +37,7 @@ namespace WPF.PresentationLayer.UC115.ViewModels
                 return;
             }
 
-            // A row without validation counts as valid, so any validation appearing after the
-            // product code is set is seen as a change.
+            // A row without validation counts as valid, before and after the product code is set.
             TestValidationStatus oldTestValidationStatus = TestValidationStatus.ValidTest;
 
             if (selectedUnit.TestValidation != null)
@@ -65,7 +64,7 @@ namespace WPF.PresentationLayer.UC115.ViewModels
                     // When assigning the unit changed the row's validation, all rows are unchecked
                     // and this row is reselected, so the selection logic runs again with the new
                     // status.
-                    if (selectedUnit.TestValidation == null || oldTestValidationStatus != selectedUnit.TestValidation.TestValidationStatus)
+                    if (oldTestValidationStatus != (selectedUnit.TestValidation?.TestValidationStatus ?? TestValidationStatus.ValidTest))
                     {
                         UncheckAll(PendingSpecimenList);
                         // Deferred so the reselection happens after the uncheck has been handled

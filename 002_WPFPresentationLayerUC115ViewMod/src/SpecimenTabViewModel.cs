@@ -123,7 +123,7 @@ namespace WPF.PresentationLayer.UC115.ViewModels
 
                 bool readOnly = true;
                 // The form reports through readOnly whether it can be used. It is shown only when
-                // readOnly has been set to false, so the flag starts as true.
+                // readOnly has been set to false, so the flag starts as true; otherwise it is disposed.
                 var frmOrderSpecimenReflex = new FrmOrderSpecimenReflex(targetArrayList, orderedComponents, ref readOnly);
 
                 if (!readOnly)
@@ -133,6 +133,10 @@ namespace WPF.PresentationLayer.UC115.ViewModels
                     frmOrderSpecimenReflex.ShowFromLockedParent(VbecsBaseForm);
 
                     frmOrderSpecimenReflex.WindowState = FormWindowState.Maximized;
+                }
+                else
+                {
+                    frmOrderSpecimenReflex.Dispose();
                 }
             }
             else

@@ -101,18 +101,18 @@ namespace veldania.med.vbecs.Control.Controls.CustComboBox
         /// <seealso cref="FilterPredicate"/>
         protected override void OnItemsSourceChanged(IEnumerable oldValue, IEnumerable newValue)
         {
-            // The default view is shared by every control bound to the same collection, so this
-            // filter applies to all of them.
+            // The default view is shared by every control bound to the same collection, so each
+            // hooks FilterAll, which asks every control's filter.
             if (newValue != null)
             {
                 var collectionView = CollectionViewSource.GetDefaultView(newValue) as ICollectionView;
-                collectionView.Filter += FilterPredicate;
+                collectionView.Filter += FilterAll;
             }
 
             if (oldValue != null)
             {
                 var collectionView = CollectionViewSource.GetDefaultView(oldValue) as ICollectionView;
-                collectionView.Filter -= FilterPredicate;
+                collectionView.Filter -= FilterAll;
             }
 
             base.OnItemsSourceChanged(oldValue, newValue);
@@ -242,12 +242,13 @@ namespace veldania.med.vbecs.Control.Controls.CustComboBox
                 return true;
 
             // DisplayMemberPath is looked up as a single property on the item's runtime type, and
-            // its value must be a string.
+            // its value must be a string; an empty one filters on the item's own text. A null
+            // value counts as no match.
             if (FilterPropertyNames == null && DisplayMemberPath != null)
             {
-                var pro = (string)value.GetType().GetProperty(DisplayMemberPath).GetValue(value);
+                var pro = DisplayMemberPath.Length == 0 ? value.ToString() : (string)value.GetType().GetProperty(DisplayMemberPath).GetValue(value);
                 // Using InvariantCulture since this is a user-invisible internal comparison.
-                return CultureInfo.InvariantCulture.CompareInfo.IndexOf(pro, _currentFilter, CompareOptions.IgnoreCase) >= 0;
+                return pro != null && CultureInfo.InvariantCulture.CompareInfo.IndexOf(pro, _currentFilter, CompareOptions.IgnoreCase) >= 0;
             }
 
             try
@@ -272,6 +273,18 @@ namespace veldania.med.vbecs.Control.Controls.CustComboBox
         }
 
         /// <summary>
+        /// The shared default view keeps only the last answer of its multicast Filter, so an item
+        /// passes only when the filter of every control hooked to the view lets it through.
+        /// </summary>
+        internal static bool AllFilters(ICollectionView view, object value)
+        {
+            return view.Filter.GetInvocationList().All(p => p.Target is ComboBoxBase box ? box.FilterPredicate(value)
+                : p.Target is CustComboBox cust ? cust.FilterPredicate(value) : ((Predicate<object>)p)(value));
+        }
+
+        private bool FilterAll(object value) => AllFilters(CollectionViewSource.GetDefaultView(ItemsSource), value);
+
+        /// <summary>
         /// Get value from a class or string property by recursion
         /// </summary>
         /// <param name="str">Class.Property to get string value</param>
@@ -291,14 +304,16 @@ namespace veldania.med.vbecs.Control.Controls.CustComboBox
             }
 
             // For "Patient.Name" this reads Patient and then recurses with "Name". A path that
-            // starts with a dot gives an empty name and no match.
+            // starts with a dot, a missing property or a null Patient gives no match.
             var prop = str?.Substring(0, str.IndexOf('.'));
             if (string.IsNullOrEmpty(prop))
             {
                 return false;
             }
 
-            var currentValue = value.GetType().GetProperty(prop).GetValue(value);
+            var currentValue = value.GetType().GetProperty(prop)?.GetValue(value);
+            if (currentValue == null)
+                return false;
             str = str.Substring(str.IndexOf('.') + 1);
             return GetStringValue(str, currentValue);
         }

@@ -186,7 +186,10 @@ namespace veldania.med.vbecs.Control.Controls.CustComboBox
             }
 
             base.OnApplyTemplate();
+            // Removed first, so a template applied again does not hook them twice.
+            RemoveHandler(TextBox.TextChangedEvent, new TextChangedEventHandler(OnTextChanged));
             AddHandler(TextBox.TextChangedEvent, new TextChangedEventHandler(OnTextChanged));
+            KeyUp -= AutoFilteredComboBox_KeyUp;
             KeyUp += new KeyEventHandler(AutoFilteredComboBox_KeyUp);
             IsTextSearchEnabled = false;
             SortItems();
@@ -211,7 +214,7 @@ namespace veldania.med.vbecs.Control.Controls.CustComboBox
                     string str = "";
                     _dataGridColumnNames.ForEach(name =>
                     {
-                        string str1 = (string)item.GetType().GetProperty(name).GetValue(item);
+                        string str1 = (string)item.GetType().GetProperty(name).GetValue(item) ?? "";
                         if (str1.Length > (name.Length + 1))
                             str += str1;
                         else
@@ -272,11 +275,11 @@ namespace veldania.med.vbecs.Control.Controls.CustComboBox
                 if (dataGrid != null)
                 {
                     // Copies the grid's selection into the combo, so choosing a row selects the
-                    // matching item.
+                    // matching item. The grid takes the combo's SelectedValuePath.
                     SelectedItem = dataGrid.SelectedItem;
+                    dataGrid.SelectedValuePath = SelectedValuePath;
                     SelectedValue = dataGrid.SelectedValue;                    
                     SelectedIndex = dataGrid.SelectedIndex;
-                    SelectedValuePath = dataGrid.SelectedValuePath;
                 }
             }
         }
@@ -406,7 +409,7 @@ namespace veldania.med.vbecs.Control.Controls.CustComboBox
             if (oldValue != null)
             {
                 var collectionView = CollectionViewSource.GetDefaultView(oldValue) as ICollectionView;
-                collectionView.Filter -= FilterPredicate;
+                collectionView.Filter -= FilterAll;
                 // If the new source is null, this stays true and the filter passes every item.
                 _isRefresh = true;
             }
@@ -414,7 +417,7 @@ namespace veldania.med.vbecs.Control.Controls.CustComboBox
             if (newValue != null)
             {
                 var collectionView = CollectionViewSource.GetDefaultView(newValue) as ICollectionView;
-                collectionView.Filter += FilterPredicate;
+                collectionView.Filter += FilterAll;
                 _isRefresh = false ;
             }
             // The popup width is recomputed for the new items before the base handles the change.
@@ -425,10 +428,15 @@ namespace veldania.med.vbecs.Control.Controls.CustComboBox
 
 
         /// <summary>
+        /// Hooked to the shared default view in place of FilterPredicate; see ComboBoxBase.AllFilters.
+        /// </summary>
+        private bool FilterAll(object value) => ComboBoxBase.AllFilters(CollectionViewSource.GetDefaultView(ItemsSource), value);
+
+        /// <summary>
         /// Check the filter text is available in the object property
         /// </summary>
         /// <param name="value">The object to test the predicate for</param>        
-        private bool FilterPredicate(object value)
+        internal bool FilterPredicate(object value)
         {
             if (_isRefresh)
                 return true;
@@ -452,7 +460,7 @@ namespace veldania.med.vbecs.Control.Controls.CustComboBox
                             return;
                         var val = (string)value.GetType().GetProperty(str).GetValue(value);
                         // Using InvariantCulture since this is a user-invisible internal comparison.
-                        IsExists = CultureInfo.InvariantCulture.CompareInfo.IndexOf(val, _currentText, CompareOptions.IgnoreCase) >= 0;
+                        IsExists = val != null && CultureInfo.InvariantCulture.CompareInfo.IndexOf(val, _currentText, IsCaseSensitive ? CompareOptions.None : CompareOptions.IgnoreCase) >= 0;
                     });
                 }
                 catch (System.Exception ex)
@@ -464,14 +472,14 @@ namespace veldania.med.vbecs.Control.Controls.CustComboBox
             else
             {
                 // Without FilterPropertyNames, an item matches when any popup column's value
-                // contains the text, ignoring case.
-                _dataGridColumnNames.ForEach(str =>
+                // contains the text, ignoring case unless IsCaseSensitive; without columns none does.
+                _dataGridColumnNames?.ForEach(str =>
                 {
                     if (IsExists)
                         return;
                     var val = (string)value.GetType().GetProperty(str).GetValue(value);
                     // Using InvariantCulture since this is a user-invisible internal comparison.
-                    IsExists = CultureInfo.InvariantCulture.CompareInfo.IndexOf(val, _currentText, CompareOptions.IgnoreCase) >= 0;
+                    IsExists = val != null && CultureInfo.InvariantCulture.CompareInfo.IndexOf(val, _currentText, IsCaseSensitive ? CompareOptions.None : CompareOptions.IgnoreCase) >= 0;
                 });
             }
             

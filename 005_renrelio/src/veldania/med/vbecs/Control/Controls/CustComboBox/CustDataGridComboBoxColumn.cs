@@ -91,9 +91,10 @@ namespace veldania.med.vbecs.Control.Controls.CustComboBox
             FrameworkElement editingElement,
             RoutedEventArgs editingEventArgs)
         {
-            if (editingEventArgs.Source is DataGridCell)
+            if (editingEventArgs == null || editingEventArgs.Source is DataGridCell)
             {                
-                // Rows must be DataRowView. When editing starts from a cell, the value in the row
+                // Rows must be DataRowView. When editing starts from a cell or from code (BeginEdit
+                // without arguments), the value in the row
                 // column named by SelectedValuePath preselects the matching item.
                 object dataContext = ((System.Data.DataRowView)(editingElement.DataContext)).Row[this.SelectedValuePath];
                 this.comboBox.SelectedValue = dataContext;

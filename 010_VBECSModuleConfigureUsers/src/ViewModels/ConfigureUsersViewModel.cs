@@ -68,8 +68,9 @@ namespace VBECS.Module.ConfigureUsers.ViewModels
         private void OnSelectCommand()
         {
             // The roles list is passed along so the detail page does not have to load it again.
-            // Before the first load finishes the selection is null, which would make this line
-            // throw.
+            // The selection is null when the filter or the search leaves no user, and then
+            // nothing is opened.
+            if (ListItemViewModelSelected == null) return;
             var navigationParameters = new NavigationParameters() { { "id", ListItemViewModelSelected.Id }, { "roles", _usersRoles } };
             this._regionManager.RequestNavigate("VbecsAdmin.ConfigurationSectionRegion", new Uri("UserView", UriKind.Relative), (nr) =>
             {
@@ -295,14 +296,15 @@ namespace VBECS.Module.ConfigureUsers.ViewModels
             // Display the user list to the UI.
             var users1 = allUsers.Select(x =>
             {
-                // Undefined or never-defined rows show only their VistA account. Single throws if
-                // no VistA user, or more than one, has the row's Duz.
-                if (undefinedUsers.ContainsKey(x.id) || x.data.UserAttributes == null)
+                // Undefined or never-defined rows show only their VistA account; a row whose undefine
+                // call failed stays defined. Single throws if no VistA user, or more than one, has
+                // the row's Duz.
+                if ((undefinedUsers.ContainsKey(x.id) && !failedUndefining.Contains(x.data.UserAttributes.Id)) || x.data.UserAttributes == null)
                     return new UserListItemViewModel(null, vistaUsers.Result.Single(v => v.Duz == x.data.Duz), null);
-                // A defined row here always has a Windows match, since rows without one were put
-                // into undefinedUsers. Single still throws if two Windows logons differ only by
-                // case.
-                return new UserListItemViewModel(x.data.UserAttributes, vistaUsers.Result.Single(v => v.Duz == x.data.Duz), windowsUsers.Result.Single(w => w.LogonName.Equals(x.data.UserAttributes.UserNTLoginID, StringComparison.OrdinalIgnoreCase)));
+                // A defined row here has a Windows match unless its undefine call failed, and then
+                // it shows no Windows account. SingleOrDefault still throws if two Windows logons
+                // differ only by case.
+                return new UserListItemViewModel(x.data.UserAttributes, vistaUsers.Result.Single(v => v.Duz == x.data.Duz), windowsUsers.Result.SingleOrDefault(w => w.LogonName.Equals(x.data.UserAttributes.UserNTLoginID, StringComparison.OrdinalIgnoreCase)));
             }).ToList();
 
             // Send updates to the correct account names to the server.

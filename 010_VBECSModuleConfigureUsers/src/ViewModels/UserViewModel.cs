@@ -74,6 +74,8 @@ namespace VBECS.Module.ConfigureUsers.ViewModels
                     // missing from the presenter's list.
                     var user = _usersPresenter.Users.Single(x => x.Id == _id);
                     user.Undefine();
+                    _vbecsId = user.VbecsId;
+                    State = user.State;
 
                     _eventAggregator.GetEvent<AddToastMessageEvent>().Publish(
                         new AddToastMessageEventPayload(new SuccessToastMessage(
@@ -89,9 +91,11 @@ namespace VBECS.Module.ConfigureUsers.ViewModels
                     var nSection = _regionManager.Regions["VbecsAdmin.ConfigurationSectionRegion"].NavigationService;
 
                     // Goes back only when the journal has history. Otherwise the view stays on the
-                    // now-undefined user.
+                    // now-undefined user and reloads it to be defined again.
                     if (nSection.Journal.CanGoBack)
                         nSection.Journal.GoBack();
+                    else
+                        do_refresh_model(_vbecsId);
                 }
             }
         }

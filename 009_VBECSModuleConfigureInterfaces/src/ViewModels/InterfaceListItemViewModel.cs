@@ -161,7 +161,7 @@ namespace VBECS.Module.ConfigureInterfaces.ViewModels
             get
             {
                 // Always starts with the kind; a licence state is added only for optional items,
-                // e.g. optional and disabled gives Interface, NotLicensed.
+                // e.g. optional and disabled gives External, Disabled.
                 var states = new ObservableCollection<InterfaceStateEnum> {IsExternal? InterfaceStateEnum.External : InterfaceStateEnum.Internal};
                 if (IsOptional)
                 {

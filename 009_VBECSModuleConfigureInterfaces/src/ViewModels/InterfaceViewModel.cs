@@ -85,7 +85,7 @@ namespace VBECS.Module.ConfigureInterfaces.ViewModels
             // The "id", "external" and "caption" parameters must be present and typed as Guid,
             // bool and object. A missing key or wrong type throws here, before any loading starts.
             Id = (Guid)navigationContext.Parameters["id"];
-            bool external = (bool)navigationContext.Parameters["external"];
+            IsExternal = (bool)navigationContext.Parameters["external"];
             Name = navigationContext.Parameters["caption"].ToString();
 
             // Cleared again on the failure paths of do_refresh_model or at the end of
@@ -94,7 +94,7 @@ namespace VBECS.Module.ConfigureInterfaces.ViewModels
             IsRefreshing = true;
             try
             {
-                do_refresh_model(Id, external);
+                do_refresh_model(Id, IsExternal);
             }
             catch (Exception ex)
             {
@@ -470,8 +470,8 @@ namespace VBECS.Module.ConfigureInterfaces.ViewModels
                 IsRefreshing = true;
                 try
                 {
-                    // Uses the current IsExternal, which was set by the last successful load,
-                    // rather than the original "external" parameter.
+                    // Uses IsExternal, set from the "external" parameter on navigation and again
+                    // by each successful load.
                     do_refresh_model(Id, IsExternal);
                 }
                 catch (Exception ex)

@@ -160,7 +160,7 @@ namespace VBECS.Module.ConfigureInterfaces.ViewModels
             catch (Exception ex)
             {
                 _logger.Log("InterfacesListViewModel->Refresh: " + ex.Message, Category.Exception, Priority.High);
-                IsBusy = true;
+                IsBusy = false;
                 throw;
             }            
         }

@@ -90,9 +90,10 @@ namespace VBECS.Module.ConfigureInterfaces.ViewModels
             // Probes the endpoint as currently edited, not the saved one, so the result reflects
             // what the user typed.
             var result = await _interfacesService.ExecuteAsync(s => s.TestEndPointConnection(EndPointModel), false);
-            // Any edit made while the probe runs is overwritten here, because the result lands
-            // after the Unknown that IsDirty set.
-            TestStatus = result.Result.Value ? ConnectivityTestStatus.Success : ConnectivityTestStatus.Failed;
+            // Dropped when an edit or a save changed the status while the probe ran, so a result
+            // for the old values does not replace it.
+            if (TestStatus == ConnectivityTestStatus.Testing)
+                TestStatus = result.Result.Value ? ConnectivityTestStatus.Success : ConnectivityTestStatus.Failed;
         }
 
         /// <summary>

@@ -8,6 +8,7 @@ using System.Reflection;
 using System.Threading;
 using Prism.Events;
 using Prism.Regions;
+using renrelio.vbecs.Common;
 using renrelio.vbecs.Control.Controls.ConnectivityStatus;
 using Unity;
 using VBECS.AdminShell;
@@ -196,6 +197,21 @@ namespace VBECS.Tests.Interfaces
             Assert.Equal("The retransmit attempts system setting must be between 1 and 99 inclusive.", vm.GetErrors("RetransmitAttempts").Cast<string>().Single());
             vm.RetransmitAttempts = 1;
             Assert.False(vm.HasErrors);
+        }
+
+        // Refresh reloads the page by its IsExternal.
+        [Fact]
+        public void Interface_FirstLoadFails_StillExternalForRefresh()
+        {
+            var page = _container.Resolve<InterfaceViewModel>();
+            StoredProcedure.ConnectionString = Db.Settings.DbConnectionString.Replace("Database=", "Database=missing_");
+            try
+            {
+                page.OnNavigatedTo(new NavigationContext(null, null, new NavigationParameters { { "id", Cprs }, { "external", true }, { "caption", "" } }));
+                Assert.True(SpinWait.SpinUntil(() => !page.IsRefreshing, 10000));
+            }
+            finally { Db.Configure(); }
+            Assert.True(page.IsExternal);
         }
 
         [Fact]

@@ -102,7 +102,7 @@ namespace VBECS.ClientDomain.ViewModels
             public EndPointValidator()
             {
                 RuleFor(x => x.Address).NotEmpty().WithMessage("A host is required.");
-                RuleFor(x => x.PortNumber).InclusiveBetween(1, 65535).WithMessage("The port number must be between 1 and 65535.");
+                RuleFor(x => x.PortNumber).InclusiveBetween(1, IPEndPoint.MaxPort).WithMessage("The port number must be between 1 and 65535.");
             }
         }
     }

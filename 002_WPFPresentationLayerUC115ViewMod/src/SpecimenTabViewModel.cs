@@ -99,18 +99,18 @@ namespace WPF.PresentationLayer.UC115.ViewModels
         {
             if (VbecsBaseForm.IsCurrentUserAuthorizedForFunction(FunctionCode.ED_SPECIMENREFLEX))
             {
-                ArrayList targetArrayList = new ArrayList();
-                ArrayList compTestingDones = new ArrayList();
+                ArrayList orderedTests = new ArrayList();
+                ArrayList orderedTestGuids = new ArrayList();
 
                 //instantiate all but duplicate OrderedTests
                 for (int i = 0; i < PendingSpecimenList.Count; i++)
                 {
                     // Several pending results can belong to one ordered test. Tracking GUIDs keeps
                     // each OrderedTest in the reflex form's list only once.
-                    if (!compTestingDones.Contains(PendingSpecimenList[i].PendingSpecimenTestModel.OrderedTest.OrderedTestGuid))
+                    if (!orderedTestGuids.Contains(PendingSpecimenList[i].PendingSpecimenTestModel.OrderedTest.OrderedTestGuid))
                     {
-                        compTestingDones.Add(PendingSpecimenList[i].PendingSpecimenTestModel.OrderedTest.OrderedTestGuid);
-                        targetArrayList.Add(PendingSpecimenList[i].PendingSpecimenTestModel.OrderedTest);
+                        orderedTestGuids.Add(PendingSpecimenList[i].PendingSpecimenTestModel.OrderedTest.OrderedTestGuid);
+                        orderedTests.Add(PendingSpecimenList[i].PendingSpecimenTestModel.OrderedTest);
                     }
                 }
 
@@ -124,7 +124,7 @@ namespace WPF.PresentationLayer.UC115.ViewModels
                 bool readOnly = true;
                 // The form reports through readOnly whether it can be used. It is shown only when
                 // readOnly has been set to false, so the flag starts as true; otherwise it is disposed.
-                var frmOrderSpecimenReflex = new FrmOrderSpecimenReflex(targetArrayList, orderedComponents, ref readOnly);
+                var frmOrderSpecimenReflex = new FrmOrderSpecimenReflex(orderedTests, orderedComponents, ref readOnly);
 
                 if (!readOnly)
                 {

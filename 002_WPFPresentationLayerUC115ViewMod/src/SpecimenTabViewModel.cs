@@ -282,11 +282,11 @@ namespace WPF.PresentationLayer.UC115.ViewModels
                     }
 
                     var pendingTestModelList = selectedTests.Select(s => s.PendingSpecimenTestModel).ToList();
-                    var noneDefined = false;
-                    // noneDefined is passed by ref and set by AcceptTests. The message below is
+                    var workloadDefined = false;
+                    // workloadDefined is passed by ref and set by AcceptTests. The message below is
                     // shown when it comes back false.
-                    PendingSpecimenTest.AcceptTests(LogonUser.LogonUserDivisionCode, pendingTestModelList, ref noneDefined);
-                    if (!noneDefined)
+                    PendingSpecimenTest.AcceptTests(LogonUser.LogonUserDivisionCode, pendingTestModelList, ref workloadDefined);
+                    if (!workloadDefined)
                     {
                         GuiMessenger.ShowMessageBox(InfoMsg.UC015.BR1502_NoWorkloadDefined());
                     }

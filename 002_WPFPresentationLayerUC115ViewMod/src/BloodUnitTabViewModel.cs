@@ -134,10 +134,9 @@ namespace WPF.PresentationLayer.UC115.ViewModels
 
                         if (item.IsSelected)
                         {
-                            var unitModel = item;
-                            if (unitModel != null && unitModel.BloodUnitModel != null)
+                            if (item != null && item.BloodUnitModel != null)
                             {
-                                VbecsBaseForm.ReleaseLocks(new[] { unitModel.BloodUnitModel.BloodUnitStatusGuid });
+                                VbecsBaseForm.ReleaseLocks(new[] { item.BloodUnitModel.BloodUnitStatusGuid });
                             }
 
                             PendingBloodUnitList.Remove(item);
@@ -220,10 +219,9 @@ namespace WPF.PresentationLayer.UC115.ViewModels
 
                         if (item.IsSelected)
                         {
-                            var unitModel = item;
-                            if (unitModel != null && unitModel.BloodUnitModel != null)
+                            if (item != null && item.BloodUnitModel != null)
                             {
-                                VbecsBaseForm.ReleaseLocks(new[] { unitModel.BloodUnitModel.BloodUnitStatusGuid });
+                                VbecsBaseForm.ReleaseLocks(new[] { item.BloodUnitModel.BloodUnitStatusGuid });
                             }
 
                             PendingBloodUnitList.Remove(item);

@@ -409,14 +409,14 @@ namespace WPF.PresentationLayer.UC115.ViewModels
                 }
 
 
-                var view = ViewConstructor.CreateFormAndView<BloodUnitProductCodeView, FrmWPFContainer>();
-                var viewModel = new BloodUnitProductCodeViewModel(selectedUnit.PendingBloodUnitTestModel.BloodUnitId, selectedUnit.BloodUnitModel, view)
+                var productCodeForm = ViewConstructor.CreateFormAndView<BloodUnitProductCodeView, FrmWPFContainer>();
+                var viewModel = new BloodUnitProductCodeViewModel(selectedUnit.PendingBloodUnitTestModel.BloodUnitId, selectedUnit.BloodUnitModel, productCodeForm)
                 {
                     LogoHeaderText = "Select Product Code"
                 };
-                view.WPFUserControl.DataContext = viewModel;
+                productCodeForm.WPFUserControl.DataContext = viewModel;
 
-                if (view.ShowDialogFromLockedParent(VbecsBaseForm) == DialogResult.OK)
+                if (productCodeForm.ShowDialogFromLockedParent(VbecsBaseForm) == DialogResult.OK)
                 {
                     if (viewModel.SelectedBloodUnit != null)
                     {

@@ -427,15 +427,15 @@ namespace WPF.PresentationLayer.UC115.ViewModels
 
                 if (selectedTest.PendingSpecimenXMatchModel != null)
                 {
-                    var productCodeView = ViewConstructor.CreateFormAndView<WPF.PresentationLayer.UC115.Views.BloodUnitProductCodeView, FrmWPFContainer>();
+                    var productCodeForm = ViewConstructor.CreateFormAndView<WPF.PresentationLayer.UC115.Views.BloodUnitProductCodeView, FrmWPFContainer>();
 
                     var vm = new BloodUnitProductCodeViewModel(selectedTest.PendingSpecimenXMatchModel.BloodUnitId, selectedTest.PendingSpecimenXMatchModel.SpecimenUid,
-                        selectedTest.BloodUnitModel, productCodeView);
+                        selectedTest.BloodUnitModel, productCodeForm);
                     vm.LogoHeaderText = "Select Product Code";
-                    productCodeView.WPFUserControl.DataContext = vm;
+                    productCodeForm.WPFUserControl.DataContext = vm;
 
                     //// OK result means that unit was validated. Cancel means use did not validate unit, and so the test should be removed from list to accept.
-                    if (productCodeView.ShowDialogFromLockedParent(VbecsBaseForm, false) == DialogResult.OK && vm.SelectedBloodUnit != null)
+                    if (productCodeForm.ShowDialogFromLockedParent(VbecsBaseForm, false) == DialogResult.OK && vm.SelectedBloodUnit != null)
                     {
                         selectedTest.BloodUnitModel = vm.SelectedBloodUnit.Clone();
                         // If the new unit changed the validation status, or there is no

@@ -53,7 +53,7 @@ namespace renrelio.vbecs.GUI
         public void ReleaseLocks(Guid[] guids)
         {
             foreach (var guid in guids)
-                release((object)guid);
+                release(guid);
         }
 
         /// <summary>

@@ -99,18 +99,18 @@ namespace WPF.PresentationLayer.UC115.ViewModels
         {
             if (VbecsBaseForm.IsCurrentUserAuthorizedForFunction(FunctionCode.ED_SPECIMENREFLEX))
             {
-                ArrayList targetArrayList = new ArrayList();
-                ArrayList compTestingDones = new ArrayList();
+                ArrayList orderedTests = new ArrayList();
+                ArrayList orderedTestGuids = new ArrayList();
 
                 //instantiate all but duplicate OrderedTests
                 for (int i = 0; i < PendingSpecimenList.Count; i++)
                 {
                     // Several pending results can belong to one ordered test. Tracking GUIDs keeps
                     // each OrderedTest in the reflex form's list only once.
-                    if (!compTestingDones.Contains(PendingSpecimenList[i].PendingSpecimenTestModel.OrderedTest.OrderedTestGuid))
+                    if (!orderedTestGuids.Contains(PendingSpecimenList[i].PendingSpecimenTestModel.OrderedTest.OrderedTestGuid))
                     {
-                        compTestingDones.Add(PendingSpecimenList[i].PendingSpecimenTestModel.OrderedTest.OrderedTestGuid);
-                        targetArrayList.Add(PendingSpecimenList[i].PendingSpecimenTestModel.OrderedTest);
+                        orderedTestGuids.Add(PendingSpecimenList[i].PendingSpecimenTestModel.OrderedTest.OrderedTestGuid);
+                        orderedTests.Add(PendingSpecimenList[i].PendingSpecimenTestModel.OrderedTest);
                     }
                 }
 
@@ -124,7 +124,7 @@ namespace WPF.PresentationLayer.UC115.ViewModels
                 bool readOnly = true;
                 // The form reports through readOnly whether it can be used. It is shown only when
                 // readOnly has been set to false, so the flag starts as true; otherwise it is disposed.
-                var frmOrderSpecimenReflex = new FrmOrderSpecimenReflex(targetArrayList, orderedComponents, ref readOnly);
+                var frmOrderSpecimenReflex = new FrmOrderSpecimenReflex(orderedTests, orderedComponents, ref readOnly);
 
                 if (!readOnly)
                 {
@@ -282,11 +282,11 @@ namespace WPF.PresentationLayer.UC115.ViewModels
                     }
 
                     var pendingTestModelList = selectedTests.Select(s => s.PendingSpecimenTestModel).ToList();
-                    var noneDefined = false;
-                    // noneDefined is passed by ref and set by AcceptTests. The message below is
+                    var workloadDefined = false;
+                    // workloadDefined is passed by ref and set by AcceptTests. The message below is
                     // shown when it comes back false.
-                    PendingSpecimenTest.AcceptTests(LogonUser.LogonUserDivisionCode, pendingTestModelList, ref noneDefined);
-                    if (!noneDefined)
+                    PendingSpecimenTest.AcceptTests(LogonUser.LogonUserDivisionCode, pendingTestModelList, ref workloadDefined);
+                    if (!workloadDefined)
                     {
                         GuiMessenger.ShowMessageBox(InfoMsg.UC015.BR1502_NoWorkloadDefined());
                     }
@@ -427,15 +427,15 @@ namespace WPF.PresentationLayer.UC115.ViewModels
 
                 if (selectedTest.PendingSpecimenXMatchModel != null)
                 {
-                    var productCodeView = ViewConstructor.CreateFormAndView<WPF.PresentationLayer.UC115.Views.BloodUnitProductCodeView, FrmWPFContainer>();
+                    var productCodeForm = ViewConstructor.CreateFormAndView<WPF.PresentationLayer.UC115.Views.BloodUnitProductCodeView, FrmWPFContainer>();
 
                     var vm = new BloodUnitProductCodeViewModel(selectedTest.PendingSpecimenXMatchModel.BloodUnitId, selectedTest.PendingSpecimenXMatchModel.SpecimenUid,
-                        selectedTest.BloodUnitModel, productCodeView);
+                        selectedTest.BloodUnitModel, productCodeForm);
                     vm.LogoHeaderText = "Select Product Code";
-                    productCodeView.WPFUserControl.DataContext = vm;
+                    productCodeForm.WPFUserControl.DataContext = vm;
 
                     //// OK result means that unit was validated. Cancel means use did not validate unit, and so the test should be removed from list to accept.
-                    if (productCodeView.ShowDialogFromLockedParent(VbecsBaseForm, false) == DialogResult.OK && vm.SelectedBloodUnit != null)
+                    if (productCodeForm.ShowDialogFromLockedParent(VbecsBaseForm, false) == DialogResult.OK && vm.SelectedBloodUnit != null)
                     {
                         selectedTest.BloodUnitModel = vm.SelectedBloodUnit.Clone();
                         // If the new unit changed the validation status, or there is no

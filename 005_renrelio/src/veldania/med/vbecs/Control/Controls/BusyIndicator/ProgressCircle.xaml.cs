@@ -37,14 +37,14 @@ namespace veldania.med.vbecs.Control.Controls.BusyIndicator
                 "Value",
                 typeof(int),
                 typeof(ProgressCircle),
-                new PropertyMetadata((int)0));
+                new PropertyMetadata(0));
 
         public static readonly DependencyProperty  ValueStartProperty =
           DependencyProperty.Register(
               "ValueStart",
               typeof(int),
               typeof(ProgressCircle),
-              new PropertyMetadata((int)0));
+              new PropertyMetadata(0));
 
         /// <summary>
         /// Changing IsBusy starts or stops the animation timer.
@@ -55,8 +55,8 @@ namespace veldania.med.vbecs.Control.Controls.BusyIndicator
             typeof(bool),
             typeof(ProgressCircle),
             new FrameworkPropertyMetadata(
-                (bool)false,
-                 new System.Windows.PropertyChangedCallback(OnItemsSourceChanged)));
+                false,
+                 new System.Windows.PropertyChangedCallback(OnIsBusyChanged)));
 
         public Brush IndicatorBrush
             {
@@ -100,7 +100,7 @@ namespace veldania.med.vbecs.Control.Controls.BusyIndicator
                 }
             }
 
-        private static void OnItemsSourceChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        private static void OnIsBusyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             if (((ProgressCircle)d).IsBusy)
                 ((ProgressCircle)d)._dispatcherTimer.Start();
@@ -146,7 +146,7 @@ namespace veldania.med.vbecs.Control.Controls.BusyIndicator
         {
             if (value != null)
                 return ((int)value * 0.01) * 360.0;
-            return ((double)0.0);
+            return 0.0;
         }
     
         public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
@@ -154,7 +154,7 @@ namespace veldania.med.vbecs.Control.Controls.BusyIndicator
             // Maps degrees back to percent, truncating: 91 gives 25.27, stored as 25.
             if (value != null)
                 return (int)((double)value / 360.0 * 100);
-            return ((int)0);
+            return 0;
         }
     }
 }

@@ -105,13 +105,13 @@ namespace veldania.med.vbecs.Control.Controls.CustComboBox
             // hooks FilterAll, which asks every control's filter.
             if (newValue != null)
             {
-                var collectionView = CollectionViewSource.GetDefaultView(newValue) as ICollectionView;
+                var collectionView = CollectionViewSource.GetDefaultView(newValue);
                 collectionView.Filter += FilterAll;
             }
 
             if (oldValue != null)
             {
-                var collectionView = CollectionViewSource.GetDefaultView(oldValue) as ICollectionView;
+                var collectionView = CollectionViewSource.GetDefaultView(oldValue);
                 collectionView.Filter -= FilterAll;
             }
 
@@ -170,13 +170,13 @@ namespace veldania.med.vbecs.Control.Controls.CustComboBox
                 // refresh, because clearing the selection and refreshing the view can change the
                 // edit box contents.
                 _currentFilter = Text;
-                var txtcaretIndex = EditableTextBox.SelectionStart;
+                var caretIndex = EditableTextBox.SelectionStart;
                 SelectedIndex = -1;
                 SelectedItem = null; // keep this line must needed 
                 IsDropDownOpen = true;
                 RefreshFilter();
                 EditableTextBox.Text = _currentFilter;
-                EditableTextBox.SelectionStart = txtcaretIndex;
+                EditableTextBox.SelectionStart = caretIndex;
             }
 
             base.OnKeyUp(e);

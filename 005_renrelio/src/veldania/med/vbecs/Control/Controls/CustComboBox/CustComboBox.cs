@@ -206,22 +206,22 @@ namespace veldania.med.vbecs.Control.Controls.CustComboBox
         /// </summary>
         private void CreateDataGridPopUpLength()
         {
-            string MaxStr = "";
+            string longestText = "";
             if (_dataGridColumnNames != null && ItemsSource != null)
             {
                 foreach (object item in ItemsSource)
                 {
-                    string str = "";
+                    string rowText = "";
                     _dataGridColumnNames.ForEach(name =>
                     {
-                        string str1 = (string)item.GetType().GetProperty(name).GetValue(item) ?? "";
-                        if (str1.Length > (name.Length + 1))
-                            str += str1;
+                        string columnText = (string)item.GetType().GetProperty(name).GetValue(item) ?? "";
+                        if (columnText.Length > (name.Length + 1))
+                            rowText += columnText;
                         else
-                            str = str + "V" + name;
+                            rowText = rowText + "V" + name;
                     });
-                    if (MaxStr.Length < str.Length)
-                        MaxStr = str;
+                    if (longestText.Length < rowText.Length)
+                        longestText = rowText;
                 }
 
                 // The 1x1 bitmap exists only to provide a Graphics object for measuring text.
@@ -230,9 +230,9 @@ namespace veldania.med.vbecs.Control.Controls.CustComboBox
                                            System.Drawing.GraphicsUnit.Point))
                 using (var graphics = System.Drawing.Graphics.FromImage(bitmap))
                 {
-                    float nStringLength = graphics.MeasureString("VBECSV" + MaxStr, font).Width;
+                    float textWidth = graphics.MeasureString("VBECSV" + longestText, font).Width;
                     if (popupDataGrid != null)
-                        popupDataGrid.Width = (nStringLength * .75) + System.Windows.Forms.SystemInformation.VerticalScrollBarWidth;
+                        popupDataGrid.Width = (textWidth * .75) + System.Windows.Forms.SystemInformation.VerticalScrollBarWidth;
                 }
             }
         }
@@ -408,7 +408,7 @@ namespace veldania.med.vbecs.Control.Controls.CustComboBox
         {
             if (oldValue != null)
             {
-                var collectionView = CollectionViewSource.GetDefaultView(oldValue) as ICollectionView;
+                var collectionView = CollectionViewSource.GetDefaultView(oldValue);
                 collectionView.Filter -= FilterAll;
                 // If the new source is null, this stays true and the filter passes every item.
                 _isRefresh = true;
@@ -416,7 +416,7 @@ namespace veldania.med.vbecs.Control.Controls.CustComboBox
 
             if (newValue != null)
             {
-                var collectionView = CollectionViewSource.GetDefaultView(newValue) as ICollectionView;
+                var collectionView = CollectionViewSource.GetDefaultView(newValue);
                 collectionView.Filter += FilterAll;
                 _isRefresh = false ;
             }

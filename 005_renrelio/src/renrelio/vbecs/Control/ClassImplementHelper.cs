@@ -11,9 +11,9 @@ namespace renrelio.vbecs.Control
         {
             // A direct match wins; otherwise only a FrameworkElement's DataContext is tried, so
             // any other object yields null.
-            if ( content is T type )
+            if ( content is T implementor )
             {
-                return type;
+                return implementor;
             }
 
             var el = content as FrameworkElement;
@@ -22,14 +22,14 @@ namespace renrelio.vbecs.Control
 
         public static bool Implements<T>( object content, Action<T> action ) where T : class
         {
-            T type = Implementor<T>( content );
-            if ( type == null )
+            T implementor = Implementor<T>( content );
+            if ( implementor == null )
             {
                 return false;
             }
 
             // A null action is allowed, and the match is still reported as true.
-            action?.Invoke( type );
+            action?.Invoke( implementor );
             return true;
         }
     }

@@ -96,8 +96,8 @@ namespace veldania.med.vbecs.Control.Controls.CustComboBox
                 // Rows must be DataRowView. When editing starts from a cell or from code (BeginEdit
                 // without arguments), the value in the row
                 // column named by SelectedValuePath preselects the matching item.
-                object dataContext = ((System.Data.DataRowView)(editingElement.DataContext)).Row[this.SelectedValuePath];
-                this.comboBox.SelectedValue = dataContext;
+                object rowValue = ((System.Data.DataRowView)(editingElement.DataContext)).Row[this.SelectedValuePath];
+                this.comboBox.SelectedValue = rowValue;
             }
 
             // The DataGrid hands this value back when the edit is cancelled.

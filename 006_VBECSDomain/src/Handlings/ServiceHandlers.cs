@@ -27,8 +27,7 @@ namespace VBECS.Domain.Handlings
         private bool is_port_busy(int port)
         {
             var props = IPGlobalProperties.GetIPGlobalProperties();
-            var portsUsed = props.GetActiveTcpConnections().Any(x => x.LocalEndPoint.Port == port) || props.GetActiveTcpListeners().Any(x => x.Port == port);
-            return portsUsed;
+            return props.GetActiveTcpConnections().Any(x => x.LocalEndPoint.Port == port) || props.GetActiveTcpListeners().Any(x => x.Port == port);
         }
 
         public void Handle(ServiceEndPointChangedEvent @event)

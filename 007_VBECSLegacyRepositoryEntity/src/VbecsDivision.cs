@@ -29,13 +29,13 @@ namespace VBECS.LegacyRepository.Entity
 
             foreach (DataRow dataRow in dt.Rows)
             {
-                retValue.Add(load_mapped_division2(dataRow));
+                retValue.Add(load_mapped_division_with_status(dataRow));
             }
 
             return retValue;
         }
 
-        private static MappedDivision load_mapped_division2(DataRow dtRow)
+        private static MappedDivision load_mapped_division_with_status(DataRow dtRow)
         {
             return new MappedDivision
             {

@@ -109,15 +109,15 @@ namespace VBECS.Module.ConfigureInterfaces.ViewModels
             if (IsExternal && IsOneWay == false)
             {
                 TestStatus = ConnectivityTestStatus.Testing;
-                IDtoResponseEnvelop<DtoGeneric<bool>> dtoBase = await _interfacesService.ExecuteAsync(s => s.TestEndPointConnection(_endPointDto));
+                IDtoResponseEnvelop<DtoGeneric<bool>> response = await _interfacesService.ExecuteAsync(s => s.TestEndPointConnection(_endPointDto));
                 // A faulted response with a null Result would throw here, inside async void.
-                TestStatus = dtoBase.Result.Value ? ConnectivityTestStatus.Connected : ConnectivityTestStatus.NotConnected;
+                TestStatus = response.Result.Value ? ConnectivityTestStatus.Connected : ConnectivityTestStatus.NotConnected;
             }
             else if (IsExternal == false)
             {
                 TestStatus = ConnectivityTestStatus.Testing;
-                IDtoResponseEnvelop<DtoGeneric<bool>> dtoBase = await _interfacesService.ExecuteAsync(s => s.TestEndPointConnection(_endPointDto));
-                TestStatus = dtoBase.Result.Value ? ConnectivityTestStatus.Connected : ConnectivityTestStatus.NotConnected;
+                IDtoResponseEnvelop<DtoGeneric<bool>> response = await _interfacesService.ExecuteAsync(s => s.TestEndPointConnection(_endPointDto));
+                TestStatus = response.Result.Value ? ConnectivityTestStatus.Connected : ConnectivityTestStatus.NotConnected;
             }
         }
 

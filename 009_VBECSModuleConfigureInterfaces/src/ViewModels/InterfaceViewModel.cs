@@ -306,10 +306,10 @@ namespace VBECS.Module.ConfigureInterfaces.ViewModels
 
                             // Result.Value chooses the toast. True shows the success message, and
                             // false shows the restart-failure notice naming the Windows service.
-                            bool hasAnyException = _interfacesService.Execute((s) =>
+                            bool restarted = _interfacesService.Execute((s) =>
                                 s.RestartService(model.Id), false).Result.Value;
 
-                            if (hasAnyException)
+                            if (restarted)
                             {
                                 EventAggregator.GetEvent<AddToastMessageEvent>().Publish(new AddToastMessageEventPayload(
                                     toastMessage: new SuccessToastMessage(Guid.NewGuid(), "Command", Resources.Messages.ServicePortNumberSuccessfullyChanged, 5000)));
@@ -421,8 +421,7 @@ namespace VBECS.Module.ConfigureInterfaces.ViewModels
 
                     // First() throws on an empty result. The fault is absorbed by the
                     // OnlyOnFaulted continuation, which only clears IsRefreshing and logs nothing.
-                    var x = t.Result.Result.First();
-                    _model = x;
+                    _model = t.Result.Result.First();
 
                     Application.Current.Dispatcher.Invoke(refresh_view_models);
                 }).ContinueWith(t => { IsRefreshing = false; }, TaskContinuationOptions.OnlyOnFaulted);
@@ -440,8 +439,7 @@ namespace VBECS.Module.ConfigureInterfaces.ViewModels
                         return;
                     }
 
-                    var x = t.Result.Result.First();
-                    _model = x;
+                    _model = t.Result.Result.First();
                     Application.Current.Dispatcher.Invoke(refresh_view_models);
                 }).ContinueWith(t => { IsRefreshing = false; }, TaskContinuationOptions.OnlyOnFaulted);
             }

@@ -178,9 +178,9 @@ namespace VBECS.Module.ConfigureInterfaces.ViewModels
                 // endpoint back, so the list does not need reloading. "IsEnabled" and
                 // "NewEndPoint" must be sent together with it, and Single throws if the id is not
                 // listed.
-                var interfaceDto = Interfaces.Single(x => x.Id == (Guid)navigationContext.Parameters["VisitedId"]);
-                interfaceDto.IsEnabled = (bool)navigationContext.Parameters["IsEnabled"];
-                interfaceDto.SetNewEndPoint((VbecsEndPointDto)navigationContext.Parameters["NewEndPoint"]);
+                var visitedItem = Interfaces.Single(x => x.Id == (Guid)navigationContext.Parameters["VisitedId"]);
+                visitedItem.IsEnabled = (bool)navigationContext.Parameters["IsEnabled"];
+                visitedItem.SetNewEndPoint((VbecsEndPointDto)navigationContext.Parameters["NewEndPoint"]);
             }
 
             // Interfaces is null if navigation arrives before the first Refresh completes; every

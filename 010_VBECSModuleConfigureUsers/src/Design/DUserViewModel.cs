@@ -76,7 +76,7 @@ namespace VBECS.Module.ConfigureUsers.Design
                     availableWindowsUsers,
                     new VistaUserDto("110", "Cool,Guy", "CG"),
                     "UsersAdGroupName",
-                    (dto, s, arg3) => false,
+                    (dto, email, initials) => false,
                     "VBECS User",
                     "Define VistA user in VBECS"),
 

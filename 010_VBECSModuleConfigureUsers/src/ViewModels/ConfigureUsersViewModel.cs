@@ -279,14 +279,14 @@ namespace VBECS.Module.ConfigureUsers.ViewModels
             // Names of users dropped for having no VistA match, taken from the offline name
             // because VistAUserName is null. Users whose undefine call failed are left out of the
             // message.
-            var undefinedUsersMessage1 = string.Join(Environment.NewLine, undefinedUsers
+            var notMatchingVistAUserMessage = string.Join(Environment.NewLine, undefinedUsers
                 .Where(m => m.Value.UserAttributes != null
                     && !failedUndefining.Contains(m.Value.UserAttributes.Id)
                     && m.Value.VistAUserName == null).Select(x => x.Value.UserAttributes.VistAUserNameOffline));
 
             // Names of users that matched VistA but had no Windows logon match. Empty when there
             // are none, which keeps its section out of the toast.
-            var undefinedUsersMessage2 = string.Join(Environment.NewLine, undefinedUsers
+            var notMatchingWindowsUserMessage = string.Join(Environment.NewLine, undefinedUsers
                 .Where(m => m.Value.UserAttributes != null
                     && !failedUndefining.Contains(m.Value.UserAttributes.Id)
                     && m.Value.VistAUserName != null
@@ -294,7 +294,7 @@ namespace VBECS.Module.ConfigureUsers.ViewModels
                 .Select(x => x.Value.VistAUserName));
 
             // Display the user list to the UI.
-            var users1 = allUsers.Select(x =>
+            var listItems = allUsers.Select(x =>
             {
                 // Undefined or never-defined rows show only their VistA account; a row whose undefine
                 // call failed stays defined. Single throws if no VistA user, or more than one, has
@@ -308,23 +308,23 @@ namespace VBECS.Module.ConfigureUsers.ViewModels
             }).ToList();
 
             // Send updates to the correct account names to the server.
-            await _usersService.ExecuteAsync(users1.Where(u => u.IsOutOfSyncWithAd == true).ToDictionary(u => u.VbecsId.Value, u => new Func<IUsersService, DtoUnassigned>(s => s.Handle(new SyncWithAdRecordCommand(u.VbecsId.Value, new byte[0], u.Email, u.Name)))));
+            await _usersService.ExecuteAsync(listItems.Where(u => u.IsOutOfSyncWithAd == true).ToDictionary(u => u.VbecsId.Value, u => new Func<IUsersService, DtoUnassigned>(s => s.Handle(new SyncWithAdRecordCommand(u.VbecsId.Value, new byte[0], u.Email, u.Name)))));
 
             // Focus is not bound to the UI thread, so it can interfere with UI changes when performing them from a wait thread.
             System.Windows.Application.Current.Dispatcher.Invoke(() =>
             {
-                if (undefinedUsersMessage1 != string.Empty || undefinedUsersMessage2 != string.Empty)
+                if (notMatchingVistAUserMessage != string.Empty || notMatchingWindowsUserMessage != string.Empty)
                     _eventAggregator.GetEvent<AddToastMessageEvent>()
                     .Publish(new AddToastMessageEventPayload(new InformToastMessage(Guid.NewGuid(),
                         title: "Information",
                         message:
-                        (undefinedUsersMessage1 == string.Empty ? string.Empty : (Resources.Messages.TheFollowingVBECSUsersWhereUndefinedNotMatchingVistAUser + Environment.NewLine + undefinedUsersMessage1 + Environment.NewLine + Environment.NewLine))
+                        (notMatchingVistAUserMessage == string.Empty ? string.Empty : (Resources.Messages.TheFollowingVBECSUsersWhereUndefinedNotMatchingVistAUser + Environment.NewLine + notMatchingVistAUserMessage + Environment.NewLine + Environment.NewLine))
                         +
-                        (undefinedUsersMessage2 == string.Empty ? string.Empty : (Resources.Messages.TheFollowingVBECSUsersWhereUndefinedNotMatchingWindowsUser + Environment.NewLine + undefinedUsersMessage2)))));
+                        (notMatchingWindowsUserMessage == string.Empty ? string.Empty : (Resources.Messages.TheFollowingVBECSUsersWhereUndefinedNotMatchingWindowsUser + Environment.NewLine + notMatchingWindowsUserMessage)))));
 
                 // Replacing Users also hands the new list to the shared presenter, so the view
                 // must be rebuilt afterwards.
-                Users = users1.ToObservableCollection();
+                Users = listItems.ToObservableCollection();
                 IsEnabledForFocus = true;
                 // Creates the filtered, sorted view over the new list and selects its first
                 // visible item. This must come before Reset and the SearchData change, which
@@ -362,24 +362,24 @@ namespace VBECS.Module.ConfigureUsers.ViewModels
             if (itemModel == null)
                 return false;
 
-            var predicateList = false;
+            var passesListFilter = false;
 
             switch (ListFilter.SelectedField.Data)
             {
                 case ListFilterEnum.All:
-                    predicateList = true;
+                    passesListFilter = true;
                     break;
 
                 case ListFilterEnum.Defined:
-                    predicateList = itemModel.State == UserStateEnum.Defined;
+                    passesListFilter = itemModel.State == UserStateEnum.Defined;
                     break;
 
                 case ListFilterEnum.Undefined:
-                    predicateList = itemModel.State == UserStateEnum.Undefined;
+                    passesListFilter = itemModel.State == UserStateEnum.Undefined;
                     break;
             }
 
-            if (!predicateList)
+            if (!passesListFilter)
             {
                 return false;
             }

@@ -41,7 +41,7 @@ namespace VBECS.Module.ConfigureUsers.ViewModels
 
         private void on_division_navigate_command()
         {
-            var NavigationParams = new NavigationParameters { { "id", Division.Id } };
+            var navigationParameters = new NavigationParameters { { "id", Division.Id } };
 
             // The callback runs when navigation completes; an error is reported as an error toast
             // that names the division and carries the exception.
@@ -51,7 +51,7 @@ namespace VBECS.Module.ConfigureUsers.ViewModels
                     if (nr.Error != null)
                         _eventAggregator.GetEvent<AddToastMessageEvent>()
                         .Publish(new AddToastMessageEventPayload(new ErrorToastMessage(Guid.NewGuid(), "Error", string.Format(Messages.CantNavigate, Division.DivisionName) + nr.Error.Message, null, false, nr.Error)));
-                }, NavigationParams);
+                }, navigationParameters);
         }
 
         public IDivision Division { get; }

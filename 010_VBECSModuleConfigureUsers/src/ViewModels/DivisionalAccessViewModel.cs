@@ -32,7 +32,7 @@ namespace VBECS.Module.ConfigureUsers.ViewModels
             // Blocks on the task through Result inside the lambda; every DivisionCode must match
             // exactly one loaded division, ignoring case, or Single throws.
             var divisions = divisionsPresenter.GetDivisionsAsync();
-            var userRolesVm = userRoles.Select(r => new UserRoleModel((int)r.Id, r.Name, r.SortOrder)).ToList();
+            var roleModels = userRoles.Select(r => new UserRoleModel((int)r.Id, r.Name, r.SortOrder)).ToList();
 
             // Each row's role must match exactly one entry in userRoles by Id, or construction
             // throws.
@@ -40,8 +40,8 @@ namespace VBECS.Module.ConfigureUsers.ViewModels
                 dr =>
                     new DivisionalAccessItemViewModel(
                     divisions.Result.Single(d => string.Equals(d.DivisionCode, dr.DivisionCode, StringComparison.InvariantCultureIgnoreCase)),
-                        userRolesVm,
-                        userRolesVm.Single(x => x.Id == (int)dr.RoleId),
+                        roleModels,
+                        roleModels.Single(x => x.Id == (int)dr.RoleId),
                         eventAggregator,
                         regionManager
                         )).ToList();

@@ -88,12 +88,12 @@ namespace VBECS.Module.ConfigureUsers.ViewModels
                     InnerViewModels.ForEach(x => x.Reset());
 
                     InnerViewModels = new ObservableCollection<IUpdateControlViewModel>();
-                    var nSection = _regionManager.Regions["VbecsAdmin.ConfigurationSectionRegion"].NavigationService;
+                    var navigationService = _regionManager.Regions["VbecsAdmin.ConfigurationSectionRegion"].NavigationService;
 
                     // Goes back only when the journal has history. Otherwise the view stays on the
                     // now-undefined user and reloads it to be defined again.
-                    if (nSection.Journal.CanGoBack)
-                        nSection.Journal.GoBack();
+                    if (navigationService.Journal.CanGoBack)
+                        navigationService.Journal.GoBack();
                     else
                         do_refresh_model(_vbecsId);
                 }
@@ -257,15 +257,15 @@ namespace VBECS.Module.ConfigureUsers.ViewModels
 
             // The user's own current login stays in the list, even though it matches an existing
             // user, so it can be shown as the current selection.
-            var windowsUser = _usersPrincipals.Where(x =>
+            var windowsUsers = _usersPrincipals.Where(x =>
                             _usersPresenter.Users.All(u =>
                                 CultureInfo.InvariantCulture.CompareInfo.Compare(x.LogonName, u.UserNtLoginId, CompareOptions.IgnoreCase) !=
                                 0) || CultureInfo.InvariantCulture.CompareInfo.Compare(x.LogonName, _model.UserNTLoginID, CompareOptions.IgnoreCase) == 0).Select(x => new PrincipalField(x.Name, x))
                 .ToList();
 
             InnerViewModels.Add(new SelectPrincipalViewModel(
-                    windowsUser,
-                    windowsUser.SingleOrDefault(x => CultureInfo.InvariantCulture.CompareInfo.Compare(x.LogonName, _model.UserNTLoginID, CompareOptions.IgnoreCase) == 0),
+                    windowsUsers,
+                    windowsUsers.SingleOrDefault(x => CultureInfo.InvariantCulture.CompareInfo.Compare(x.LogonName, _model.UserNTLoginID, CompareOptions.IgnoreCase) == 0),
                     _userContext.VbecsEnvironment.UsersAdGroupName,
                     vm =>
                     {

@@ -26,8 +26,8 @@ namespace VBECS.Module.ConfigureUsers.ViewModels
             // list is rebuilt.
             Id = Guid.NewGuid();
             Duz = vistaUser.Duz;
-            // (char)32 is a space, so "Keller,Dana" with DUZ 110 shows as "Keller Dana (110)".
-            DisplayName = $"{vistaUser.Name.Replace(',', (char) 32)} ({Duz})";
+            // The comma becomes a space, so "Keller,Dana" with DUZ 110 shows as "Keller Dana (110)".
+            DisplayName = $"{vistaUser.Name.Replace(',', ' ')} ({Duz})";
 
             VistAUser = vistaUser;
             WindowsAccount = windowsAccount;
@@ -107,7 +107,7 @@ namespace VBECS.Module.ConfigureUsers.ViewModels
         /// </summary>
         public void Undefine()
         {
-            VbecsId = default(Guid?);
+            VbecsId = null;
             RowVersion = null;
             WindowsAccount = null;
 
